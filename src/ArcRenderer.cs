@@ -1,0 +1,99 @@
+/*
+ * Draws an elliptical arc in local space on its LineRenderer, recomputing segments + 1 points
+ * every frame from the public radii, angles, Y rotation and center. DrawA, GetANGLE and get_y
+ * instead sweep an arc symmetric about 90 degrees. Its width comes from GetANGLE, which also moves
+ * the two target Transforms.
+ */
+using System.Collections.Generic;
+using UnityEngine;
+
+public class ArcRenderer : MonoBehaviour
+{
+    public float endAngle = 180f;
+    public float xRadius = 5f;
+    public float yRadius = 3f;
+    public int segments = 50;
+    public float startAngle;
+    public float rotationAngle;
+
+    public Vector3 centerPosition = Vector3.zero;
+
+    private LineRenderer lineRenderer;
+
+    [Header("测试绘制已知角度内的椭圆弧形")]
+    public float angle;
+    List<Vector2> pointss = new List<Vector2>();
+    public Transform targetObjA;
+    public Transform targetObjB;
+
+
+    void Start()
+    {
+        lineRenderer = GetComponent<LineRenderer>();
+        // positionCount is set once, so segments must not change after Start.
+        lineRenderer.positionCount = segments + 1;
+        lineRenderer.useWorldSpace = false;
+    }
+
+    void Update()
+    {
+        DrawArc();
+    }
+
+    void DrawArc()
+    {
+        // Angles are in degrees here and radians below; start 0, end 180 and 50 segments give 3.6
+        // degrees per step and 51 points.
+        float angleIncrement = (endAngle - startAngle) * Mathf.Deg2Rad / segments;
+        float angle = startAngle * Mathf.Deg2Rad;
+        Quaternion rotation = Quaternion.Euler(0, rotationAngle, 0);
+
+        for (int i = 0; i <= segments; i++)
+        {
+            float x = Mathf.Cos(angle) * xRadius;
+            float z = Mathf.Sin(angle) * yRadius;
+            Vector3 position = rotation * new Vector3(x, 0, z) + centerPosition;
+
+            // One step of tolerance keeps floating-point drift from dropping the final point at
+            // endAngle.
+            if (angle <= endAngle * Mathf.Deg2Rad + angleIncrement)
+            {
+                lineRenderer.SetPosition(i, position);
+                angle += angleIncrement;
+            }
+        }
+    }
+
+
+    void DrawA(float angle, float x, float y)
+    {
+        float angleIncrement = GetANGLE(x, y) * 2 / segments;
+        for (int j = 0; j < segments + 1; j++)
+        {
+            float unit_angle = GetANGLE(x, y);
+            float _angle = 90 - unit_angle;
+            float x4 = Mathf.Cos((_angle + angleIncrement * j) * Mathf.Deg2Rad) * x;
+            float z4 = Mathf.Sin((_angle + angleIncrement * j) * Mathf.Deg2Rad) * y;
+            Vector3 position4 = new Vector3(x4, 0, z4);
+            lineRenderer.SetPosition(j, position4);
+        }
+    }
+
+    float get_y(float long_dis, float short_dis)
+    {
+        float y = short_dis * Mathf.Sqrt(1 - (1 / (long_dis * long_dis)));
+
+        return y;
+    }
+
+    float GetANGLE(float long_dis, float short_dis)
+    {
+        targetObjA.position = new Vector3(-1, 0, get_y(long_dis, short_dis));
+        targetObjB.position = new Vector3(1, 0, get_y(long_dis, short_dis));
+        float d1 = Vector3.Distance(targetObjA.position, new Vector3(0, 0, 0));
+
+        // With long_dis 2 and short_dis 1, get_y is 0.866 and d1 is 1.323, so the result is about
+        // 49.1 degrees; a long_dis below 1 makes get_y NaN.
+        return Mathf.Asin(1 / d1) * Mathf.Rad2Deg;
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using UnityEngine;
+[Serializable]
+public class LightProperty : MonoBehaviour
+{
+    public LightStatus status;
+    
+    void Start() 
+    {
+        
+    }
+}
