@@ -31,8 +31,6 @@ public class KalmanFilter
 
         // 测量噪声协方差矩阵
         R = CreateMatrixWithScalar(10f);
-        R[2, 2] = 0; // 不影响速度
-        R[3, 3] = 0; // 不影响速度
     }
 
     public Vector2 Update(Vector2 measurement)
@@ -71,7 +69,7 @@ public class KalmanFilter
         {
             for (int j = 0; j < 4; j++)
             {
-                m[i, j] = scalar;
+                m[i, j] = i == j ? scalar : 0;
             }
         }
         return m;

@@ -1,7 +1,5 @@
-using DataPortto;
 using Google.Protobuf;
 using Simulation.Data;
-using Simulation.Utility;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,7 +9,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
-using static texAPA;
 
 public class UdpServerSend : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using Simulation.Global;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BoneTransform
+{
+    public Matrix4x4 boneMatrix;
+}

@@ -1,0 +1,4 @@
+public enum LightStatus
+{
+    Red, Yellow, Green
+}

@@ -1,0 +1,4 @@
+public enum OjbectLabel
+{
+    OBJECTLABEL_POINT
+}

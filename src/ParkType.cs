@@ -1,0 +1,4 @@
+public enum ParkType
+{
+    Vertical, Parallel, Oblique
+}

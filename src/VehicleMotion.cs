@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace vtest
+{
+    public class VehicleMotion : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,4 @@
+public enum eType
+{
+    CAR, BUILD, POLE, CONE, FLOOR, GUARD, PROP, TREE
+}
