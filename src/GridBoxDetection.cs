@@ -1,7 +1,7 @@
 /*
  * Finds the grid cells that a rectangle rotated about Y covers on the XZ plane and places a
  * gridOBJ copy at each. CalculateGridOccupation rotates and offsets the four footprint corners and
- * scans the index range spanned by their rounded positions. It keeps each cell that IsCellOccupied
+ * scans the index range spanned by their floored positions. It keeps each cell that IsCellOccupied
  * accepts, checking in turn for a box corner inside the cell, a cell corner inside the box, or any
  * crossing edges.
  */
@@ -28,9 +28,8 @@ public class GridBoxDetection : MonoBehaviour
         {
             Debug.Log($"Occupied cell: {cell}");
 
-            // The marker goes at the raw index (cell.x, 0, cell.y), not scaled by cellSize; with
-            // cellSize 1 that is the cell's lower x and z corner.
-            GameObject gridObj = Instantiate(gridOBJ, new Vector3(cell.x, 0, cell.y), Quaternion.Euler(90, 0, 0));
+            // The marker goes at the cell's lower x and z corner, the index scaled by cellSize.
+            GameObject gridObj = Instantiate(gridOBJ, new Vector3(cell.x * cellSize, 0, cell.y * cellSize), Quaternion.Euler(90, 0, 0));
         }
     }
 
@@ -62,11 +61,11 @@ public class GridBoxDetection : MonoBehaviour
         Vector2Int[] gridCorners = new Vector2Int[4];
         for (int i = 0; i < 4; i++)
         {
-            // With the defaults the corners round to (31,45), (35,43), (36,45) and (32,47), so x
-            // 31–36 and z 43–47 are scanned.
+            // With the defaults the corners floor to (30,44), (35,43), (35,45) and (31,46), so x
+            // 30–35 and z 43–46 are scanned.
             gridCorners[i] = new Vector2Int(
-                Mathf.RoundToInt(corners[i].x / cellSize),
-                Mathf.RoundToInt(corners[i].z / cellSize)
+                Mathf.FloorToInt(corners[i].x / cellSize),
+                Mathf.FloorToInt(corners[i].z / cellSize)
             );
         }
 

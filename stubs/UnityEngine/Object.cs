@@ -57,6 +57,13 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             GameObject copy = GameObject.CloneHierarchy(source, map);
             copy.name = source.name + "(Clone)";
+            foreach (var pair in map)
+            {
+                if (pair.Key is Component from)
+                {
+                    Component.CopyFields(from, (Component)pair.Value, map);
+                }
+            }
             Transform t = copy.transform;
             if (parent is null)
             {
@@ -66,13 +73,6 @@ namespace UnityEngine
             else
             {
                 t.SetParent(parent, false);
-            }
-            foreach (var pair in map)
-            {
-                if (pair.Key is Component from)
-                {
-                    Component.CopyFields(from, (Component)pair.Value, map);
-                }
             }
             Scene.Add(copy);
             return (T)map[original];
@@ -189,6 +189,7 @@ namespace UnityEngine
             Attach(component);
             if (component is MonoBehaviour behaviour)
             {
+                Component.InitSerializedFields(behaviour);
                 Scene.AddBehaviour(behaviour);
             }
             return component;
@@ -306,6 +307,35 @@ namespace UnityEngine
             if (from is Behaviour behaviour)
             {
                 ((Behaviour)to).enabledSelf = behaviour.enabledSelf;
+            }
+        }
+
+        /// <summary>As Unity's serializer leaves them: a script's serialized lists, arrays and strings are never null.</summary>
+        internal static void InitSerializedFields(MonoBehaviour b)
+        {
+            for (Type type = b.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), false);
+                    if (!serialized || field.IsNotSerialized || field.GetValue(b) != null)
+                    {
+                        continue;
+                    }
+                    Type t = field.FieldType;
+                    if (t == typeof(string))
+                    {
+                        field.SetValue(b, "");
+                    }
+                    else if (t.IsArray)
+                    {
+                        field.SetValue(b, Array.CreateInstance(t.GetElementType(), 0));
+                    }
+                    else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+                    {
+                        field.SetValue(b, Activator.CreateInstance(t));
+                    }
+                }
             }
         }
 
