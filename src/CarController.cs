@@ -23,12 +23,12 @@ public class CarController : MonoBehaviour
         Vector3 directionToTarget = targetPoints[currentTargetIndex].position - transform.position;
          // 计算目标方向与当前方向之间的角度差
         float angleToTarget = Mathf.Atan2(directionToTarget.x, directionToTarget.z) * Mathf.Rad2Deg;
-        // The clamp bounds world yaw, not the turn from the current heading; a target at (1, 0, 1)
-        // relative gives 45 degrees, clamped to 30.
-        float steeringAngle = Mathf.Clamp(angleToTarget, -maxSteeringAngle, maxSteeringAngle);
+        // The clamp bounds the turn from the current heading; a target 45 degrees off the heading
+        // gives a turn of 30.
+        float steeringAngle = Mathf.Clamp(Mathf.DeltaAngle(transform.eulerAngles.y, angleToTarget), -maxSteeringAngle, maxSteeringAngle);
 
         // 基于差速的方式调整车辆的偏转
-        Quaternion targetRotation = Quaternion.Euler(0, steeringAngle, 0);
+        Quaternion targetRotation = Quaternion.Euler(0, transform.eulerAngles.y + steeringAngle, 0);
         transform.rotation = Quaternion.Slerp(transform.rotation, targetRotation, steeringSpeed * Time.deltaTime);
 
         // 保持车辆的向前速度

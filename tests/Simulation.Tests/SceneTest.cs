@@ -36,6 +36,19 @@ public abstract class SceneTest : IDisposable
         return go.AddComponent<T>();
     }
 
+    /// <summary>Sets a serialized private field, as the inspector would.</summary>
+    protected static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+    }
+
+    protected static Vector3[] Positions(LineRenderer line)
+    {
+        var points = new Vector3[line.positionCount];
+        line.GetPositions(points);
+        return points;
+    }
+
     protected static Transform Point(float x, float y, float z, string name = "point")
     {
         var t = new GameObject(name).transform;
