@@ -18,7 +18,7 @@ public class FindObjectsInCameraViewOverlap : MonoBehaviour
         enumerator = DetectObjectsInView();
         MonoBehaviourSingleton<SingletonManager>.Instance.AttachMethod(OpenBEVTrackingBox);
         MonoBehaviourSingleton<SingletonManager>.Instance.AttachMethod(CloseBEVTrackingBox);
-        StartCoroutine(DetectObjectsInView());
+        StartCoroutine(enumerator);
         
     }
 
