@@ -77,9 +77,7 @@ public class LatticePlanner : MonoBehaviour
         }
 
         Gizmos.color = Color.blue;
-        // An endpoint at the origin is treated as unset, so a segment touching the origin is not
-        // drawn.
-        if (optimalPath.start != Vector3.zero && optimalPath.end != Vector3.zero)
+        if (optimalPath.cost > 0)
         {
             Gizmos.DrawLine(optimalPath.start, optimalPath.end);
         }

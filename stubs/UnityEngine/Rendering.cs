@@ -383,7 +383,7 @@ namespace UnityEngine
 
         public int count { get; }
         public int stride { get; }
-        public bool released { get; private set; }
+        bool released;
 
         public ComputeBuffer(int count, int stride) : this(count, stride, ComputeBufferType.Default)
         {
@@ -406,6 +406,7 @@ namespace UnityEngine
         }
 
         public void Release() => released = true;
+        public bool IsValid() => !released;
     }
 
     public class MaterialPropertyBlock
