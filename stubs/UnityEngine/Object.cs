@@ -399,6 +399,9 @@ namespace UnityEngine
         Quaternion localRotationValue = Quaternion.identity;
         Vector3 localScaleValue = Vector3.one;
 
+        /// <summary>Counts every change of any transform, so that derived matrices can be cached.</summary>
+        internal static int version;
+
         public Transform parent
         {
             get => parentTransform;
@@ -412,6 +415,7 @@ namespace UnityEngine
             Vector3 p = position;
             Quaternion r = rotation;
             Vector3 s = lossyScale;
+            version++;
             parentTransform?.children.Remove(this);
             parentTransform = parent;
             parent?.children.Add(this);
@@ -420,12 +424,13 @@ namespace UnityEngine
                 position = p;
                 rotation = r;
                 Vector3 ps = parent is null ? Vector3.one : parent.lossyScale;
-                localScaleValue = new Vector3(s.x / ps.x, s.y / ps.y, s.z / ps.z);
+                localScale = new Vector3(s.x / ps.x, s.y / ps.y, s.z / ps.z);
             }
         }
 
         internal void TakeOver(Transform old)
         {
+            version++;
             parentTransform = old.parentTransform;
             children = old.children;
             localPositionValue = old.localPositionValue;
@@ -468,25 +473,37 @@ namespace UnityEngine
         public Vector3 localPosition
         {
             get => localPositionValue;
-            set => localPositionValue = value;
+            set
+            {
+                localPositionValue = value;
+                version++;
+            }
         }
 
         public Quaternion localRotation
         {
             get => localRotationValue;
-            set => localRotationValue = value;
+            set
+            {
+                localRotationValue = value;
+                version++;
+            }
         }
 
         public Vector3 localScale
         {
             get => localScaleValue;
-            set => localScaleValue = value;
+            set
+            {
+                localScaleValue = value;
+                version++;
+            }
         }
 
         public Vector3 localEulerAngles
         {
             get => localRotationValue.eulerAngles;
-            set => localRotationValue = Quaternion.Euler(value);
+            set => localRotation = Quaternion.Euler(value);
         }
 
         public Matrix4x4 localToWorldMatrix
@@ -503,13 +520,13 @@ namespace UnityEngine
         public Vector3 position
         {
             get => parentTransform is null ? localPositionValue : parentTransform.TransformPoint(localPositionValue);
-            set => localPositionValue = parentTransform is null ? value : parentTransform.InverseTransformPoint(value);
+            set => localPosition = parentTransform is null ? value : parentTransform.InverseTransformPoint(value);
         }
 
         public Quaternion rotation
         {
             get => parentTransform is null ? localRotationValue : parentTransform.rotation * localRotationValue;
-            set => localRotationValue = parentTransform is null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
+            set => localRotation = parentTransform is null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
         }
 
         public Vector3 eulerAngles
@@ -538,7 +555,7 @@ namespace UnityEngine
 
         public void Translate(Vector3 translation) => position += TransformDirection(translation);
 
-        public void Rotate(Vector3 eulers) => localRotationValue = localRotationValue * Quaternion.Euler(eulers);
+        public void Rotate(Vector3 eulers) => localRotation = localRotationValue * Quaternion.Euler(eulers);
     }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -16,13 +16,21 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
+        int cachedVersion = -1;
+        Matrix4x4 cachedToLocal;
+
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
 
         /// <summary>Slab test in the collider's own space; a ray that starts inside the box does not hit it.</summary>
         internal override bool Raycast(Vector3 origin, Vector3 direction, out float distance)
         {
-            Matrix4x4 toLocal = transform.worldToLocalMatrix;
+            if (cachedVersion != Transform.version)
+            {
+                cachedToLocal = transform.worldToLocalMatrix;
+                cachedVersion = Transform.version;
+            }
+            Matrix4x4 toLocal = cachedToLocal;
             Vector3 o = toLocal.MultiplyPoint3x4(origin) - center;
             Vector3 d = toLocal.MultiplyVector(direction);
             Vector3 half = size * 0.5f;
@@ -96,15 +104,12 @@ namespace UnityEngine
             direction = direction.normalized;
             float best = maxDistance;
             bool found = false;
-            foreach (GameObject go in Scene.objects.ToList())
+            for (int i = 0; i < Scene.objects.Count; i++)
             {
-                if (!go.activeInHierarchy)
+                GameObject go = Scene.objects[i];
+                foreach (Component component in go.components)
                 {
-                    continue;
-                }
-                foreach (Collider c in go.GetComponents<Collider>())
-                {
-                    if (c.enabled && c.Raycast(origin, direction, out float d) && d <= best)
+                    if (component is Collider c && c.enabled && go.activeInHierarchy && c.Raycast(origin, direction, out float d) && d <= best)
                     {
                         best = d;
                         found = true;

@@ -25,6 +25,7 @@ namespace UnityEngine
 
         internal static void Add(GameObject go)
         {
+            Transform.version++;
             Register(go);
             foreach (var b in BehavioursIn(go).ToList())
             {
