@@ -36,18 +36,30 @@ public class UiTests : SceneTest
         Assert.Equal(new Vector4(4, 5, 6, 0.1f).ToString(), positions[1].ToString());
         Assert.Equal(new Vector4(1, 0, 0, 1).ToString(), colors[0].ToString());
         Assert.Equal(new Vector4(0, 168f / 255, 0, 1).ToString(), colors[1].ToString());
-        var args = new uint[5];
-        Drawn.instanced[0].args.GetData(args);
-        Assert.Equal(new uint[] { 36, 2048, 0, 0, 0 }, args);
+        Assert.Equal(new uint[] { 36, 2048, 0, 0, 0 }, Args());
     }
 
     static Transform[] Bones() => new[] { Point(1, 2, 3, "hip"), Point(1, 3, 3, "spine") };
 
-    static void AssertBones(Material material, Transform[] bones)
+    static uint[] Args()
     {
+        var args = new uint[5];
+        Drawn.instanced[0].args.GetData(args);
+        return args;
+    }
+
+    /// <summary>One draw a frame with the bones' matrices and the mesh's index count; both buffers released on destroy.</summary>
+    static void AssertSkinnedDraws(Component script, Material material, Transform[] bones, int frames)
+    {
+        Assert.Equal(frames, Drawn.instanced.Count);
         var matrices = new Matrix4x4[bones.Length];
         material.GetBuffer("bones").GetData(matrices);
         Assert.Equal(bones.Select(b => b.position), matrices.Select(m => m.MultiplyPoint3x4(Vector3.zero)));
+        Assert.Equal(new uint[] { 36, 100, 0, 0, 0 }, Args());
+        UnityEngine.Object.Destroy(script.gameObject);
+        SceneRunner.Step(1);
+        Assert.False(Drawn.instanced[0].args.IsValid());
+        Assert.False(material.GetBuffer("bones").IsValid());
     }
 
     [Fact]
@@ -58,14 +70,7 @@ public class UiTests : SceneTest
         skin.material = new Material(Shader.Find("Instanced/Skinned"));
         skin.bones = Bones();
         SceneRunner.Step(3);
-        Assert.Equal(3, Drawn.instanced.Count);
-        AssertBones(skin.material, skin.bones);
-        var args = new uint[5];
-        Drawn.instanced[0].args.GetData(args);
-        Assert.Equal(new uint[] { 36, 100, 0, 0, 0 }, args);
-        UnityEngine.Object.Destroy(skin.gameObject);
-        SceneRunner.Step(1);
-        Assert.False(Drawn.instanced[0].args.IsValid());
+        AssertSkinnedDraws(skin, skin.material, skin.bones, 3);
     }
 
     [Fact]
@@ -82,14 +87,7 @@ public class UiTests : SceneTest
         Assert.Equal("Take 001", exporter.animator.state);
         Assert.Equal(2f / 3, exporter.animator.normalizedTime);
         Assert.Equal(1, (int)typeof(AnimationDataExporter).GetField("currentFrame", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(exporter));
-        Assert.Equal(4, Drawn.instanced.Count);
-        AssertBones(exporter.material, exporter.bones);
-        var args = new uint[5];
-        Drawn.instanced[0].args.GetData(args);
-        Assert.Equal(new uint[] { 36, 100, 0, 0, 0 }, args);
-        UnityEngine.Object.Destroy(exporter.gameObject);
-        SceneRunner.Step(1);
-        Assert.False(Drawn.instanced[0].args.IsValid());
+        AssertSkinnedDraws(exporter, exporter.material, exporter.bones, 4);
     }
 
     [Fact]
