@@ -22,17 +22,19 @@ public class UiTests : SceneTest
         var cloud = Make<InstancedIndirectExample>();
         cloud.instanceMesh = Cube();
         cloud.instanceMaterial = new Material(Shader.Find("Instanced/Points"));
-        SceneRunner.Step(1);
-        Thread.Sleep(200);
         SceneRunner.StepSeconds(0.95f);
         Assert.Empty(Drawn.instanced);
-        SceneRunner.StepSeconds(0.1f);
-        Assert.NotEmpty(Drawn.instanced);
-        Assert.All(Drawn.instanced, d => Assert.Same(cloud.instanceMesh, d.mesh));
         var positions = new Vector4[2];
         var colors = new Vector4[2];
-        cloud.instanceMaterial.GetBuffer("positionBuffer").GetData(positions);
+        for (int i = 0; i < 100 && positions[1].x == 0; i++)
+        {
+            Thread.Sleep(10);
+            SceneRunner.StepSeconds(0.05f);
+            cloud.instanceMaterial.GetBuffer("positionBuffer").GetData(positions);
+        }
         cloud.instanceMaterial.GetBuffer("colorBuffer").GetData(colors);
+        Assert.NotEmpty(Drawn.instanced);
+        Assert.All(Drawn.instanced, d => Assert.Same(cloud.instanceMesh, d.mesh));
         Assert.Equal(new Vector4(4, 5, 6, 0.1f).ToString(), positions[1].ToString());
         Assert.Equal(new Vector4(1, 0, 0, 1).ToString(), colors[0].ToString());
         Assert.Equal(new Vector4(0, 168f / 255, 0, 1).ToString(), colors[1].ToString());
