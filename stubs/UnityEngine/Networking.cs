@@ -58,6 +58,7 @@ namespace UnityEngine.Networking
 
 namespace UnityEngine.Diagnostics
 {
+    // FindObjectsInCameraViewOverlap imports this namespace and uses nothing from it.
     internal static class Namespace
     {
     }

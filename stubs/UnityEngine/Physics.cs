@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: colliders and ray casts (no physics solver), wheels and the
 // character controller, which keep what they are given.
 using System;
-using System.Linq;
 
 namespace UnityEngine
 {
