@@ -54,7 +54,7 @@ public class NetworkTests : SceneTest
         }
     }
 
-    [Fact]
+    [OpenCvFact]
     public void ZmqServerPublishesTheSceneUntilTheProgramQuits()
     {
         string bin = AppDomain.CurrentDomain.BaseDirectory;
