@@ -92,6 +92,8 @@ namespace UnityEngine
             EventSystems.EventSystem.current = null;
             RenderTexture.active = null;
             Application.targetFrameRate = -1;
+            Screen.width = 1920;
+            Screen.height = 1080;
             while (posted.TryDequeue(out _))
             {
             }
