@@ -292,17 +292,14 @@ namespace UnityEngine
         internal static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
         {
             bool engine = from.GetType().Assembly == typeof(Component).Assembly;
-            for (Type type = from.GetType(); type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour); type = type.BaseType)
+            foreach (var field in OwnFields(from.GetType()))
             {
-                foreach (var field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                bool copied = engine ? !field.IsNotSerialized : IsSerialized(field);
+                if (!copied || field.IsInitOnly || (from is Transform && (field.Name == "parentTransform" || field.Name == "children")))
                 {
-                    bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), false);
-                    if (field.IsNotSerialized || field.IsInitOnly || !(engine || serialized) || (from is Transform && (field.Name == "parentTransform" || field.Name == "children")))
-                    {
-                        continue;
-                    }
-                    field.SetValue(to, CopyValue(field.GetValue(from), map));
+                    continue;
                 }
+                field.SetValue(to, CopyValue(field.GetValue(from), map));
             }
             if (from is Behaviour behaviour)
             {
@@ -313,30 +310,44 @@ namespace UnityEngine
         /// <summary>As Unity's serializer leaves them: a script's serialized lists, arrays and strings are never null.</summary>
         internal static void InitSerializedFields(MonoBehaviour b)
         {
-            for (Type type = b.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+            foreach (var field in OwnFields(b.GetType()))
+            {
+                if (!IsSerialized(field) || field.GetValue(b) != null)
+                {
+                    continue;
+                }
+                Type t = field.FieldType;
+                if (t == typeof(string))
+                {
+                    field.SetValue(b, "");
+                }
+                else if (t.IsArray)
+                {
+                    field.SetValue(b, Array.CreateInstance(t.GetElementType(), 0));
+                }
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    field.SetValue(b, Activator.CreateInstance(t));
+                }
+            }
+        }
+
+        /// <summary>The instance fields that a component's classes declare below the engine's base classes.</summary>
+        static IEnumerable<System.Reflection.FieldInfo> OwnFields(Type type)
+        {
+            for (; type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour); type = type.BaseType)
             {
                 foreach (var field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
                 {
-                    bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), false);
-                    if (!serialized || field.IsNotSerialized || field.GetValue(b) != null)
-                    {
-                        continue;
-                    }
-                    Type t = field.FieldType;
-                    if (t == typeof(string))
-                    {
-                        field.SetValue(b, "");
-                    }
-                    else if (t.IsArray)
-                    {
-                        field.SetValue(b, Array.CreateInstance(t.GetElementType(), 0));
-                    }
-                    else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
-                    {
-                        field.SetValue(b, Activator.CreateInstance(t));
-                    }
+                    yield return field;
                 }
             }
+        }
+
+        /// <summary>What Unity serializes of a script: public or [SerializeField] fields not marked [NonSerialized].</summary>
+        static bool IsSerialized(System.Reflection.FieldInfo field)
+        {
+            return !field.IsNotSerialized && (field.IsPublic || field.IsDefined(typeof(SerializeField), false));
         }
 
         static object CopyValue(object value, Dictionary<Object, Object> map)

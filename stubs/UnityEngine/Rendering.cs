@@ -36,16 +36,22 @@ namespace UnityEngine
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
             Vector3 p = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            float halfHeight = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2) * p.z;
-            float halfWidth = halfHeight * aspect;
-            return new Vector3(0.5f + p.x / (2 * halfWidth), 0.5f + p.y / (2 * halfHeight), p.z);
+            Vector2 half = HalfExtents(p.z);
+            return new Vector3(0.5f + p.x / (2 * half.x), 0.5f + p.y / (2 * half.y), p.z);
+        }
+
+        /// <summary>Half the width and height of the view at distance z in front of the camera.</summary>
+        Vector2 HalfExtents(float z)
+        {
+            float halfHeight = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2) * z;
+            return new Vector2(halfHeight * aspect, halfHeight);
         }
 
         /// <summary>The four corners of the view at distance z in the camera's space: bottom left, top left, top right, bottom right.</summary>
         public void CalculateFrustumCorners(Rect viewport, float z, MonoOrStereoscopicEye eye, Vector3[] outCorners)
         {
-            float halfHeight = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2) * z;
-            float halfWidth = halfHeight * aspect;
+            Vector2 half = HalfExtents(z);
+            float halfWidth = half.x, halfHeight = half.y;
             float left = -halfWidth + 2 * halfWidth * viewport.x;
             float right = -halfWidth + 2 * halfWidth * (viewport.x + viewport.width);
             float bottom = -halfHeight + 2 * halfHeight * viewport.y;
