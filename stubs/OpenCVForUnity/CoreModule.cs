@@ -39,6 +39,9 @@ namespace OpenCVForUnity.CoreModule
 
         public static Mat zeros(Size size, int type) => new Mat(size, type, new Scalar(0));
 
+        /// <summary>An empty array gives an empty Mat, as OpenCV's own empty results are.</summary>
+        internal static Cv.Mat FromArray<T>(T[] a) where T : unmanaged => a.Length == 0 ? new Cv.Mat() : Cv.Mat.FromArray(a);
+
         public void create(int rows, int cols, int type) => m.Create(rows, cols, (Cv.MatType)type);
         public int rows() => m.Rows;
         public int cols() => m.Cols;
@@ -70,7 +73,7 @@ namespace OpenCVForUnity.CoreModule
 
     public class MatOfPoint : Mat
     {
-        public MatOfPoint(params Point[] a) : base(Cv.Mat.FromArray(a.Select(p => new Cv.Point((int)p.x, (int)p.y)).ToArray()))
+        public MatOfPoint(params Point[] a) : base(FromArray(a.Select(p => new Cv.Point((int)p.x, (int)p.y)).ToArray()))
         {
         }
 
@@ -95,7 +98,7 @@ namespace OpenCVForUnity.CoreModule
         {
         }
 
-        public MatOfPoint2f(params Point[] a) : base(Cv.Mat.FromArray(a.Select(p => new Cv.Point2f((float)p.x, (float)p.y)).ToArray()))
+        public MatOfPoint2f(params Point[] a) : base(FromArray(a.Select(p => new Cv.Point2f((float)p.x, (float)p.y)).ToArray()))
         {
         }
 

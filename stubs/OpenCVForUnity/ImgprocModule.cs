@@ -56,7 +56,7 @@ namespace OpenCVForUnity.ImgprocModule
         public static void HoughLinesP(Mat image, Mat lines, double rho, double theta, int threshold, double minLineLength, double maxLineGap)
         {
             Cv.LineSegmentPoint[] segments = Cv.Cv2.HoughLinesP(image.m, rho, theta, threshold, minLineLength, maxLineGap);
-            lines.m = Cv.Mat.FromArray(segments.Select(s => new Cv.Vec4i(s.P1.X, s.P1.Y, s.P2.X, s.P2.Y)).ToArray());
+            lines.m = Mat.FromArray(segments.Select(s => new Cv.Vec4i(s.P1.X, s.P1.Y, s.P2.X, s.P2.Y)).ToArray());
         }
     }
 }
