@@ -115,6 +115,8 @@ namespace UnityEngine
             float dt = FrameStep;
             Time.unscaledTime += dt;
             Input.BeginFrame();
+            Time.time = Time.unscaledTime;
+            Time.deltaTime = dt;
 
             RunStarts();
             while (Time.fixedTime + Time.fixedDeltaTime <= Time.unscaledTime + 1e-6f)

@@ -34,5 +34,6 @@ public class TrackingExampleTests : SceneTest
         Assert.Equal(7, p.z);
         Assert.InRange(p.x, -10, 10);
         Assert.NotEqual(0, p.x);
+        Assert.NotEqual(0, state[2]);
     }
 }
