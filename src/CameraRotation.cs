@@ -30,7 +30,7 @@ public class CameraRotation : MonoBehaviour
         targetCamera.CalculateFrustumCorners(targetCamera.rect, 1000f, Camera.MonoOrStereoscopicEye.Mono, tfcFarCorners);
     }
 
-    void FixedUpdate()
+    void LateUpdate()
     {
         if (target)
         {

@@ -32,9 +32,9 @@ public class CharacterControl : MonoBehaviour
     {
         Vector2 mouseInput = new Vector2(Input.GetAxisRaw("Mouse X"), Input.GetAxisRaw("Mouse Y"));
         mouseInput = Vector2.Scale(mouseInput, new Vector2(sensitivity * Time.deltaTime, sensitivity * Time.deltaTime));
-        xRotation -= mouseInput.y;
-        // The applied pitch is clamped to 70 degrees up or down.
-        cam.localRotation = Quaternion.Euler(Mathf.Clamp(xRotation, -70, 70), 0, 0);
+        // The stored pitch is clamped to 70 degrees up or down.
+        xRotation = Mathf.Clamp(xRotation - mouseInput.y, -70, 70);
+        cam.localRotation = Quaternion.Euler(xRotation, 0, 0);
         transform.transform.Rotate(Vector3.up * mouseInput.x);
     }
 }

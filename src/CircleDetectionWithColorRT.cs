@@ -14,6 +14,7 @@ public class CircleDetectionWithColorRT : MonoBehaviour
     public GameObject pointPrefabOBJ;
 
     private List<Scalar[]> colorRanges = new List<Scalar[]>(); // 存储颜色范围的列表
+    private Texture2D lastTexture;
 
     private void Start()
     {
@@ -123,9 +124,11 @@ public class CircleDetectionWithColorRT : MonoBehaviour
                     string colorName = GetColorName(lowerBound, upperBound);
                     circleInfos.Add(new CircleInfo(new Vector2(centerX, centerY), colorName));
                 }
+                contour.release();
             }
 
             // Clean up
+            hierarchy.release();
             mask.release();
         }
 
@@ -137,7 +140,8 @@ public class CircleDetectionWithColorRT : MonoBehaviour
     // Convert a RenderTexture to Texture2D
     private Texture2D ConvertRenderTextureToTexture2D(RenderTexture rt)
     {
-        Texture2D tex = new Texture2D(rt.width, rt.height, TextureFormat.ARGB32, false);
+        Destroy(lastTexture);
+        Texture2D tex = lastTexture = new Texture2D(rt.width, rt.height, TextureFormat.ARGB32, false);
         RenderTexture currentRT = RenderTexture.active;
         RenderTexture.active = rt;
 

@@ -68,7 +68,15 @@ public class ContourDetectionPoly : MonoBehaviour
             MatOfPoint approxContour = new MatOfPoint(approxCurve.toArray());
             Point[] points = approxContour.toArray();
             allLines.Add(points);
+            contours[i].release();
+            contour2f.release();
+            approxCurve.release();
+            approxContour.release();
         }
+        inputMat.release();
+        grayMat.release();
+        edgeMat.release();
+        hierarchy.release();
         ShowPoints(allLines);
     }
 

@@ -87,7 +87,7 @@ public class ContourDetectionRect : MonoBehaviour
                Mathf.Approximately((float)angle4, 90f);
     }
 
-    double GetAngle(Point pt1, Point pt2, Point pt0)
+    double GetAngle(Point pt1, Point pt0, Point pt2)
     {
         double dx1 = pt1.x - pt0.x;
         double dy1 = pt1.y - pt0.y;
@@ -97,6 +97,6 @@ public class ContourDetectionRect : MonoBehaviour
         double dotProduct = dx1 * dx2 + dy1 * dy2;
         double magnitudes = Mathf.Sqrt((float)((dx1 * dx1 + dy1 * dy1) * (dx2 * dx2 + dy2 * dy2)));
 
-        return dotProduct / magnitudes * 180 / Mathf.PI;
+        return Mathf.Acos((float)(dotProduct / magnitudes)) * 180 / Mathf.PI;
     }
 }

@@ -40,6 +40,8 @@ public class ContourDetectionRoadBound : MonoBehaviour
             Imgproc.GaussianBlur(rgbaMat, blurredMat, new Size(kernelSize, kernelSize), sigmaX);
             Utils.matToTexture2D(blurredMat, outputTexture);
             _managerData.roadbounddata = outputTexture.EncodeToPNG();
+            rgbaMat.release();
+            blurredMat.release();
         }
 
     }

@@ -16,7 +16,7 @@ public class DynamicTrajectoryGenerator : MonoBehaviour
     public List<Vector3> smoothPath;
     
 
-    private List<Vector3> dynamicTrajectory;
+    private List<Vector3> dynamicTrajectory = new List<Vector3>();
 
     void Start()
     {

@@ -2,8 +2,9 @@
  * Collects the grid cells touched by each inspector-defined polygon and places a cellPrefab,
  * scaled to cellSize, on every one. For each PolygonData, CalculateOccupiedCells floors the vertex
  * extremes to a range of cell indices. It keeps a cell when IsCellOccupied finds one of the cell's
- * corners inside the polygon or one of the polygon's vertices inside the cell. Results from all
- * polygons go into one list with repeats kept, so a cell covered by two polygons gets two markers.
+ * corners inside the polygon, one of the polygon's vertices inside the cell, or a polygon edge
+ * crossing a cell side. Results from all polygons go into one list with repeats kept, so a cell
+ * covered by two polygons gets two markers.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -108,7 +109,28 @@ public class GridManagerPloy : MonoBehaviour
             }
         }
 
+        for (int i = 0; i < polygonVertices.Count; i++)
+        {
+            for (int j = 0; j < cellVertices.Length; j++)
+            {
+                if (DoEdgesCross(polygonVertices[i], polygonVertices[(i + 1) % polygonVertices.Count], cellVertices[j], cellVertices[(j + 1) % cellVertices.Length]))
+                {
+                    return true;
+                }
+            }
+        }
+
         return false; // 否则单元格没有被多边形占据
+    }
+
+    bool DoEdgesCross(Vector2 p1, Vector2 q1, Vector2 p2, Vector2 q2)
+    {
+        return Side(p1, q1, p2) * Side(p1, q1, q2) < 0 && Side(p2, q2, p1) * Side(p2, q2, q1) < 0;
+    }
+
+    float Side(Vector2 a, Vector2 b, Vector2 c)
+    {
+        return (b.x - a.x) * (c.y - a.y) - (b.y - a.y) * (c.x - a.x);
     }
 
     // 检查点是否在多边形内部（射线法）

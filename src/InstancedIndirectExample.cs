@@ -117,10 +117,10 @@ public class InstancedIndirectExample : MonoBehaviour
 
 
                 //写自己的————更改显存写入子线程无法更改的运行
-                if (pointlen > instanceCount)
+                if (pointlen > positions.Length)
                 {
-                    instanceCount = pointlen;
                     isUpdate = true;
+                    instanceCount = pointlen;
                 }
 
                 if (!isUpdate)
@@ -223,7 +223,7 @@ public class InstancedIndirectExample : MonoBehaviour
         args[1] = (uint)instanceCount;
         argsBuffer.SetData(args);
 
-        cachedInstanceCount = instanceCount;
+        cachedInstanceCount = positions.Length;
 
         isUpdate = false;
     }
@@ -259,6 +259,11 @@ public class InstancedIndirectExample : MonoBehaviour
 
 
     private void OnApplicationQuit()
+    {
+        CloseThread_singlePoint();
+    }
+
+    private void OnDestroy()
     {
         CloseThread_singlePoint();
     }

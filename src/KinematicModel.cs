@@ -1,7 +1,7 @@
 /*
  * Drives the object each frame with a kinematic bicycle model. Heading theta (radians, seeded from
  * the starting yaw) turns at speed / wheelBase * tan(steeringAngle), and the position advances
- * along (cos theta, 0, sin theta).
+ * along (sin theta, 0, cos theta), the way the object faces.
  */
 using UnityEngine;
 
@@ -27,9 +27,9 @@ public class KinematicModel : MonoBehaviour
 
         // 计算新的位置
         Vector3 direction = new Vector3(
-            Mathf.Cos(theta),
+            Mathf.Sin(theta),
             0,
-            Mathf.Sin(theta)
+            Mathf.Cos(theta)
         );
 
         transform.position += direction * speed * deltaTime;

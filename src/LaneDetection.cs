@@ -43,6 +43,7 @@ public class LaneDetection : MonoBehaviour
         Imgproc.Canny(gray, edges, 50, 150);
 
         // Perform region of interest (ROI) selection
+        roi.release();
         roi = Mat.zeros(edges.size(), CvType.CV_8UC1);
         Point[] roiPoints = new Point[]
         {
@@ -71,8 +72,16 @@ public class LaneDetection : MonoBehaviour
             Imgproc.line(frame, pt1, pt2, new Scalar(0, 255, 0), 3);
             lanes.Add(new Point[] { pt1, pt2 });
         }
+        lines.release();
+        roiMatOfPoint.release();
 
         // Convert the OpenCV Mat frame back to Unity texture
+        if (texture.width != frame.cols() || texture.height != frame.rows())
+        {
+            Destroy(texture);
+            texture = new Texture2D(frame.cols(), frame.rows(), TextureFormat.RGB24, false);
+            rawImage.texture = texture;
+        }
         Utils.matToTexture2D(frame, texture);
         Destroy(frameTexture); // Destroy the temporary texture
     }

@@ -1,8 +1,8 @@
 /*
  * Moves the object through a list of points at constant speed, heading straight along each segment
  * and turning only when a point is reached. Start appends the Transforms' positions to
- * latticePoints and aims from the first point to the second. Update steps along theta until within
- * 0.1 of the next point, then advances currentPointIndex and re-aims.
+ * latticePoints and aims from the first point to the second. Update steps along theta, never past
+ * the next point, until within 0.1 of it, then advances currentPointIndex and re-aims.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -57,7 +57,7 @@ public class LatticePathFollower : MonoBehaviour
             Mathf.Sin(theta)
         );
 
-        transform.position += direction * speed * deltaTime;
+        transform.position += direction * Mathf.Min(speed * deltaTime, Vector3.Distance(transform.position, targetPosition));
 
         // 检查是否到达路径点
         if (Vector3.Distance(transform.position, targetPosition) < 0.1f)
@@ -72,6 +72,6 @@ public class LatticePathFollower : MonoBehaviour
         }
 
         // 更新汽车的方向
-        transform.rotation = Quaternion.Euler(0, theta * Mathf.Rad2Deg, 0);
+        transform.rotation = Quaternion.Euler(0, 90 - theta * Mathf.Rad2Deg, 0);
     }
 }

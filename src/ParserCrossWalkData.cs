@@ -37,7 +37,7 @@ public class ParserCrossWalkData : MonoBehaviour
                     Debug.Log($"X={point.X}, Y={point.Y}, Z={point.Z}");
                     // Map X and Y become Unity X and Z after subtracting fixed offsets, and height
                     // is flattened to 0; X=666010.5, Y=3523020 gives (10.5, 0, 20).
-                    points.Add(new Vector3((float)point.X - 666000, 0, (float)point.Y - 3523000));
+                    points.Add(new Vector3((float)(point.X - 666000), 0, (float)(point.Y - 3523000)));
                 }
 
                 vector3s.Add(points);

@@ -36,7 +36,7 @@ public class ParserjunctionData : MonoBehaviour
                     Debug.Log($"X={point.X}, Y={point.Y}, Z={point.Z}");
                     // These are the same fixed offsets as the crosswalk load, so both outline sets
                     // share one space, with map Y going to Unity Z and height set to 0.
-                    points.Add(new Vector3((float)point.X - 666000, 0, (float)point.Y - 3523000));
+                    points.Add(new Vector3((float)(point.X - 666000), 0, (float)(point.Y - 3523000)));
                 }
 
                 vector3s.Add(points);

@@ -28,10 +28,9 @@ public class PathSmoothingThree : MonoBehaviour
             points.Add(waypoint.position);
         }
 
-        // With a window of 1 the kernel is [1] and j always equals i, so each point comes out
-        // unchanged.
-        int numPoints = 1;
-        float sigma = 0.2f; // 高斯核标准差
+        // The window spans smoothFactor points, and sigma is a fifth of it.
+        int numPoints = smoothFactor;
+        float sigma = 0.2f * numPoints; // 高斯核标准差
 
         float[] kernel = GenerateGaussianKernel(numPoints, sigma);
 

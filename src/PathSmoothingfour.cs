@@ -115,8 +115,8 @@ public class PathSmoothingfour : MonoBehaviour
     {
         for (int i = 0; i < path.Count - 1; i++)
         {
-            // Each line stays for one second, while Update draws a fresh set every frame.
-            Debug.DrawLine(path[i], path[i + 1], Color.red, 1);
+            // Each line stays for one frame, as Update draws a fresh set every frame.
+            Debug.DrawLine(path[i], path[i + 1], Color.red, 0);
         }
     }
 }

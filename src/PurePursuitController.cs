@@ -24,7 +24,7 @@ public class PurePursuitController : MonoBehaviour {
         Vector3 pursuitVector = targetPoint - currentPosition;
 
         float localX = transform.InverseTransformPoint(targetPoint).x;
-        float curvature = Mathf.Atan2(2 * wheelbase * localX, pursuitVector.magnitude) * Mathf.Rad2Deg;
+        float curvature = Mathf.Atan2(2 * wheelbase * localX, pursuitVector.sqrMagnitude) * Mathf.Rad2Deg;
 
         curvature = Mathf.Clamp(curvature, -maxSteeringAngle, maxSteeringAngle);
         ApplySteering(curvature);
@@ -32,7 +32,7 @@ public class PurePursuitController : MonoBehaviour {
 
     private float CalculateWheelbase()
     {
-        return transform.localScale.z * transform.localScale.z;
+        return transform.localScale.z;
     }
     
     void ApplySteering(float steeringAngle)

@@ -44,10 +44,16 @@ public class RectangleDetection : MonoBehaviour
                 RectTransform rec = pointOBJ.GetComponent<RectTransform>();
                 rec.localPosition = new Vector3((float)vertices[j].x, -1 * (float)vertices[j].y, 0);
             }
+            contour.release();
         }
 
         Texture2D texture = new Texture2D(imgMat.cols(), imgMat.rows(), TextureFormat.RGBA32, false);
         Utils.matToTexture2D(imgMat, texture);
+        imgMat.release();
+        gray.release();
+        thres.release();
+        edges.release();
+        hierarchy.release();
 
         GetComponent<Renderer>().material.mainTexture = texture;
     }

@@ -194,7 +194,14 @@ public class SingletonManager : MonoBehaviourSingleton<SingletonManager>
 
     public void AttachMethod(callback_T<int> A)
     {
-        MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_callback_T.Add(A.Method.Name, A);
+        if (!AllcallBackfunction_callback_T.ContainsKey(A.Method.Name))
+        {
+            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_callback_T.Add(A.Method.Name, A);
+        }
+        else
+        {
+            Debug.Log(A.Method.Name + " 方法存在，重命名");
+        }
     }
     //void
     public void InvokeMethod(string key)
@@ -279,7 +286,6 @@ public class SingletonManager : MonoBehaviourSingleton<SingletonManager>
         if (MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_int_Action.ContainsKey(key))
         {
             MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_int_Action[key](parameter, action);
-            action?.Invoke();
         }
         else
         {
@@ -354,7 +360,14 @@ public class SingletonManager : MonoBehaviourSingleton<SingletonManager>
     }
     public void AttachMethodResult(System.Func<int,int> A)
     {
-        MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_callback_int.Add(A.Method.Name,A);
+        if (!AllcallBackfunction_callback_int.ContainsKey(A.Method.Name))
+        {
+            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_callback_int.Add(A.Method.Name,A);
+        }
+        else
+        {
+            Debug.Log(A.Method.Name + " 方法存在，重命名");
+        }
     }
     public int InvokeMethodResult(string key,int parameter)
     {

@@ -96,7 +96,14 @@ public class UdpServerSend : MonoBehaviour
         while (true)
         {
             //接收数据
-            recvLen = socket_Send.ReceiveFrom(recvData, ref clientEnd);
+            try
+            {
+                recvLen = socket_Send.ReceiveFrom(recvData, ref clientEnd);
+            }
+            catch (SocketException e) when (e.SocketErrorCode == SocketError.ConnectionReset)
+            {
+                continue;
+            }
             try
             {
                 if (clientEnd != null)
@@ -140,8 +147,9 @@ public class UdpServerSend : MonoBehaviour
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Debug.Log(e);
             } 
 
             try

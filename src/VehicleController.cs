@@ -26,6 +26,11 @@ public class VehicleController : MonoBehaviour
             // 设置车辆的驱动力矩
             wheelColliders[2].motorTorque = motorForce;
             wheelColliders[3].motorTorque = motorForce;
+            foreach (var wheelCollider in wheelColliders)
+            {
+                wheelCollider.wheelDampingRate = 0.25f;
+                wheelCollider.brakeTorque = 0;
+            }
         }
         else
         {

@@ -15,7 +15,7 @@ public class WriteToFile : MonoBehaviour
     }
     private void WriteDataToFile()
     {
-        
+        Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
 
         // 如果文件不存在，则创建并写入数据
         if (!File.Exists(FilePath))

@@ -24,6 +24,13 @@ public class CameraTests : SceneTest
         Input.SetAxis("Mouse ScrollWheel", 1);
         SceneRunner.Step(10);
         Assert.Equal(Mathf.Sqrt(9 + 0.25f), Vector3.Distance(orbit.transform.position, orbit.target.position), 3);
+
+        Application.targetFrameRate = 20;
+        SceneRunner.Step(200);
+        yaw = orbit.transform.eulerAngles.y;
+        Input.SetMouseButton(0, true);
+        SceneRunner.Step(1);
+        Assert.Equal(orbit.xSpeed * orbit.smoothTime, Mathf.DeltaAngle(yaw, orbit.transform.eulerAngles.y), 2);
     }
 
     [Fact]
@@ -74,6 +81,9 @@ public class CameraTests : SceneTest
         SceneRunner.Step(60);
         Assert.Equal(70, cam.transform.localEulerAngles.x, 3);
         Assert.Equal(60, walker.transform.eulerAngles.y, 3);
+        Input.SetAxis("Mouse Y", 1);
+        SceneRunner.Step(6);
+        Assert.Equal(60, cam.transform.localEulerAngles.x, 3);
     }
 
     [Fact]

@@ -50,12 +50,20 @@ public class DrawingTests : SceneTest
     }
 
     [Fact]
-    public void PathSmoothingThreeFitsACurveThroughEveryWaypoint()
+    public void PathSmoothingThreeFitsACurveOrAveragesEachWaypoint()
     {
         Make<PathSmoothingThree>().waypoints = Waypoints();
         SceneRunner.Step(1);
         AssertPath(32, 10, route);
         Assert.NotEqual(Vector3.Lerp(route[0], route[1], 0.5f), Drawn.debugLines[5].start);
+
+        SceneRunner.Reset();
+        var path = Make<PathSmoothingThree>();
+        path.useCurveFitting = false;
+        path.waypoints = Waypoints();
+        SceneRunner.Step(1);
+        Assert.Equal(3, Drawn.debugLines.Count);
+        Assert.InRange(Drawn.debugLines[0].end.z, -1, 1.5f);
     }
 
     [Fact]
@@ -67,7 +75,7 @@ public class DrawingTests : SceneTest
         path.waypoints[2].position = new Vector3(8, 0, 6);
         Drawn.debugLines.Clear();
         SceneRunner.Step(1);
-        AssertPath(32, 1, new[] { route[0], route[1], new Vector3(8, 0, 6), route[3] });
+        AssertPath(32, 0, new[] { route[0], route[1], new Vector3(8, 0, 6), route[3] });
     }
 
     [Fact]

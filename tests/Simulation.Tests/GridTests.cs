@@ -121,6 +121,13 @@ public class GridTests : SceneTest
         Assert.Equal(2, markers.Count(p => p == new Vector3(1.25f, 0, 1.25f)));
         Assert.Equal(1, markers.Count(p => p == new Vector3(0.25f, 0, 0.25f)));
         Assert.Equal(1, markers.Count(p => p == new Vector3(2.75f, 0, 2.75f)));
+
+        SceneRunner.Reset();
+        grid = Make<GridManagerPloy>();
+        grid.cellPrefab = Marker();
+        grid.polygons = new List<PolygonData> { new PolygonData(new List<Vector2> { new Vector2(0.1f, 0.6f), new Vector2(1.4f, 0.6f), new Vector2(1.4f, 0.7f), new Vector2(0.1f, 0.7f) }) };
+        SceneRunner.Step(1);
+        Assert.Equal(new[] { 0.25f, 0.75f, 1.25f }, Markers().Where(p => p.z == 0.75f).Select(p => p.x).OrderBy(x => x));
     }
 
     [Fact]

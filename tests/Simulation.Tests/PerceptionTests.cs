@@ -163,6 +163,18 @@ public class PerceptionTests : SceneTest
         Assert.Empty(data.apaData.ApaParks);
     }
 
+    static void Load(int level, System.Action done) => done();
+
+    [Fact]
+    public void SingletonManagerLeavesTheCompletionActionToTheHandler()
+    {
+        int done = 0;
+        SceneRunner.Step(1);
+        MonoBehaviourSingleton<SingletonManager>.Instance.AttachMethod((SingletonManager.callBack_two<int, System.Action>)Load);
+        MonoBehaviourSingleton<SingletonManager>.Instance.InvokeMethod("Load", 3, () => done++);
+        Assert.Equal(1, done);
+    }
+
     [Fact]
     public void ResetGameSwitchesBetweenApaAndBev()
     {

@@ -31,6 +31,17 @@ public class TrajectoryTests : SceneTest
         SceneRunner.Step(30);
         Assert.True(Vector3.Distance(end, new Vector3(5, 0, 5)) < 0.1f, end.ToString());
         Assert.Equal(end, follower.transform.position);
+        Assert.True(Vector3.Distance(Vector3.forward, follower.transform.forward) < 1e-4f, follower.transform.forward.ToString());
+    }
+
+    [Fact]
+    public void LatticePathFollowerTurnsAtAWaypointAcrossALongFrameStep()
+    {
+        Application.targetFrameRate = 10;
+        var follower = Make<LatticePathFollower>();
+        follower.transforms.AddRange(new[] { Point(0, 0, 0), Point(4.3f, 0, 0), Point(4.3f, 0, 4.3f) });
+        SceneRunner.Step(30);
+        Assert.True(Vector3.Distance(follower.transform.position, new Vector3(4.3f, 0, 4.3f)) < 0.1f, follower.transform.position.ToString());
     }
 
     [Fact]
@@ -48,10 +59,13 @@ public class TrajectoryTests : SceneTest
     {
         var model = Make<KinematicModel>();
         float omega = 5 / 2.5f * Mathf.Tan(30 * Mathf.Deg2Rad);
-        var centre = new Vector3(0, 0, 5 / omega);
+        var centre = new Vector3(5 / omega, 0, 0);
         for (int i = 0; i < 6; i++)
         {
-            SceneRunner.Step(50);
+            Vector3 before = model.transform.position;
+            SceneRunner.Step(1);
+            Assert.True(Vector3.Dot((model.transform.position - before).normalized, model.transform.forward) > 0.999f);
+            SceneRunner.Step(49);
             Assert.InRange(Vector3.Distance(model.transform.position, centre), 5 / omega - 0.1f, 5 / omega + 0.1f);
         }
         Assert.InRange(Mathf.DeltaAngle(model.transform.eulerAngles.y, 300 * omega / 60 * Mathf.Rad2Deg), -0.1f, 0.1f);

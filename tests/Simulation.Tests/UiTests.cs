@@ -39,6 +39,10 @@ public class UiTests : SceneTest
         Assert.Equal(new Vector4(1, 0, 0, 1).ToString(), colors[0].ToString());
         Assert.Equal(new Vector4(0, 168f / 255, 0, 1).ToString(), colors[1].ToString());
         Assert.Equal(new uint[] { 36, 2048, 0, 0, 0 }, Args());
+        Thread worker = cloud.WorkerthreadC;
+        UnityEngine.Object.Destroy(cloud.gameObject);
+        SceneRunner.Step(1);
+        Assert.True(worker.Join(2000));
     }
 
     static Transform[] Bones() => new[] { Point(1, 2, 3, "hip"), Point(1, 3, 3, "spine") };

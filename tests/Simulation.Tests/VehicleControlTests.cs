@@ -67,6 +67,10 @@ public class VehicleControlTests : SceneTest
             Assert.Equal(100000, w.brakeTorque);
             Assert.Equal(10000, w.wheelDampingRate);
         });
+        car.target.position = new Vector3(3, 0, 20);
+        SceneRunner.Step(3);
+        Assert.Equal(1000, car.wheelColliders[3].motorTorque);
+        Assert.All(car.wheelColliders, w => Assert.Equal(0, w.brakeTorque));
     }
 
     [Fact]
@@ -74,11 +78,14 @@ public class VehicleControlTests : SceneTest
     {
         var gentle = Make<PurePursuitController>();
         gentle.target = Point(1, 0, 20);
+        var longer = Make<PurePursuitController>();
+        longer.transform.localScale = new Vector3(1, 1, 2);
+        longer.target = Point(1, 0, 10);
         var sharp = Make<PurePursuitController>();
-        sharp.transform.localScale = new Vector3(1, 1, 2);
-        sharp.target = Point(1, 0, 10);
+        sharp.target = Point(1, 0, 0.5f);
         SceneRunner.Step(1);
-        Assert.Equal(Mathf.Atan2(2, new Vector3(1, 0, 20).magnitude) * Mathf.Rad2Deg, gentle.transform.eulerAngles.y, 2);
+        Assert.Equal(Mathf.Atan2(2, 401) * Mathf.Rad2Deg, gentle.transform.eulerAngles.y, 2);
+        Assert.Equal(Mathf.Atan2(4, 101) * Mathf.Rad2Deg, longer.transform.eulerAngles.y, 2);
         Assert.Equal(30, sharp.transform.eulerAngles.y, 2);
     }
 
