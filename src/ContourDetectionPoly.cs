@@ -15,7 +15,7 @@ public class ContourDetectionPoly : MonoBehaviour
     public RenderTexture sourceRenderTexture;
     public Texture2D inputTexture;
     private Texture2D texture2D;
-    public static object _lookObjectLane = new object();
+    public static object _lockObjectLane = new object();
     private List<Point[]> allLines = new List<Point[]>();
     public GameObject ParentOBJ;
     public GameObject PointOBJ;
@@ -110,7 +110,7 @@ public class ContourDetectionPoly : MonoBehaviour
         while (true)
         {
             yield return new WaitForSeconds(0.015f);
-            lock (_lookObjectLane)
+            lock (_lockObjectLane)
             {
                 StartInit();
             }

@@ -35,7 +35,7 @@ public class FindObjectsInCameraAPA : MonoBehaviour
         while (true)
         {
             yield return new WaitForSeconds(0.02f);
-            lock (_managerData._lookObjectAPA)
+            lock (_managerData._lockObjectAPA)
             {
                 _managerData.apaData.ApaParks.Clear();
                 foreach (GameObject park in allParks)

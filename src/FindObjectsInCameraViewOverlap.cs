@@ -60,7 +60,7 @@ public class FindObjectsInCameraViewOverlap : MonoBehaviour
         while (true)
         {
             yield return new WaitForSeconds(0.02f);
-            lock (_managerData._lookObjectLane)
+            lock (_managerData._lockObjectLane)
             {
                 _managerData.frameData.TrackBoxs.Clear();
                 foreach (GameObject obj in objects)
@@ -185,7 +185,7 @@ public class FindObjectsInCameraViewOverlap : MonoBehaviour
                 }
             }
             
-            lock (_managerData._looktrafficLightInfo)
+            lock (_managerData._locktrafficLightInfo)
             {
                 GameObject[] lamppost = GameObject.FindGameObjectsWithTag("Lamppost");
                 _managerData.trafficLightInfo.LightInfo.Clear();

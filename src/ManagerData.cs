@@ -7,12 +7,12 @@ public class ManagerData : IManagerData
     public byte[] roadbounddata { get; set; }
 
     public bool isDataVehicleController { get; set; } = false;
-    public object _lookObjectLane { get; private set; } = new object();
+    public object _lockObjectLane { get; private set; } = new object();
     public FrameData frameData { get; set; } = new FrameData();
     /// <summary>
     /// 点云数据锁
     /// </summary>
-    public object _lookPointCloudV3Data { get; private set; } = new object();
+    public object _lockPointCloudV3Data { get; private set; } = new object();
     /// <summary>
     /// 点云数据
     /// </summary>
@@ -24,7 +24,7 @@ public class ManagerData : IManagerData
     /// <summary>
     /// 红绿灯数据锁
     /// </summary>
-    public object _looktrafficLightInfo { get; private set; } = new object();
+    public object _locktrafficLightInfo { get; private set; } = new object();
     /// <summary>
     /// 红绿灯数据
     /// </summary>
@@ -36,7 +36,7 @@ public class ManagerData : IManagerData
     /// <summary>
     /// 车位数据锁
     /// </summary>
-    public object _lookObjectAPA { get; set; } = new object();
+    public object _lockObjectAPA { get; set; } = new object();
     /// <summary>
     /// 车位数据
     /// </summary>

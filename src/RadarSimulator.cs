@@ -32,7 +32,7 @@ public class RadarSimulator : MonoBehaviour
         while (true)
         {
             yield return new WaitForSeconds(updateInterval);
-            lock (_managerData._lookPointCloudV3Data) { SimulateRadar(); }
+            lock (_managerData._lockPointCloudV3Data) { SimulateRadar(); }
         }
     }
 

@@ -108,7 +108,7 @@ public class UdpServerSend : MonoBehaviour
             {
                 if (clientEnd != null)
                 {
-                    lock (_managerData._lookObjectLane)
+                    lock (_managerData._lockObjectLane)
                     {
                         var eventData = new Simulation.Data.EventData()
                         {
@@ -126,7 +126,7 @@ public class UdpServerSend : MonoBehaviour
                         SocketSend(eventData_3);
                     }
                   
-                    lock (_managerData._looktrafficLightInfo)
+                    lock (_managerData._locktrafficLightInfo)
                     {
                         var eventData_2 = new Simulation.Data.EventData()
                         {
@@ -136,7 +136,7 @@ public class UdpServerSend : MonoBehaviour
                         SocketSend(eventData_2);
                     }
 
-                    lock (_managerData._lookObjectAPA)
+                    lock (_managerData._lockObjectAPA)
                     {
                         var eventData_3_2 = new Simulation.Data.EventData()
                         {

@@ -134,7 +134,7 @@ public class zmqserver : MonoBehaviour
             {
 
                 roadpointdata = _managerData.roadbounddata;
-                lock (_managerData._lookObjectLane)
+                lock (_managerData._lockObjectLane)
                 {
                     try
                     {
@@ -170,7 +170,7 @@ public class zmqserver : MonoBehaviour
                     publisher.SendMoreFrame("VehicleInfoData").SendFrame(vehicleinfodata);
                 }
 
-                lock (_managerData._looktrafficLightInfo)
+                lock (_managerData._locktrafficLightInfo)
                 {
                     trafficdata = ConvertEventDataToBytes(_managerData.trafficLightInfo);
                     if (trafficdata != null)
@@ -178,7 +178,7 @@ public class zmqserver : MonoBehaviour
                         publisher.SendMoreFrame("TrafficLightData").SendFrame(trafficdata);
                     }
                 }
-                lock (_managerData._lookObjectAPA)
+                lock (_managerData._lockObjectAPA)
                 {
                     apadata = ConvertEventDataToBytes(_managerData.apaData);
                     if (apadata != null)
