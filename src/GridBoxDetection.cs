@@ -96,11 +96,10 @@ public class GridBoxDetection : MonoBehaviour
 
     bool IsCellOccupied(int x, int z, Vector3[] boxCorners)
     {
-        // cellCenter is the cell's far corner, one cellSize further on x and z, so the two points
-        // span the cell.
+        // cellFarCorner lies one cellSize further on x and z, so the two corners span the cell.
         Vector3 cellCorner = new Vector3(x * cellSize, 0, z * cellSize);
-        Vector3 cellCenter = cellCorner + new Vector3(cellSize, 0, cellSize);
-        Bounds cellBounds = new Bounds((cellCorner + cellCenter) / 2, new Vector3(cellSize, 0, cellSize));
+        Vector3 cellFarCorner = cellCorner + new Vector3(cellSize, 0, cellSize);
+        Bounds cellBounds = new Bounds((cellCorner + cellFarCorner) / 2, new Vector3(cellSize, 0, cellSize));
 
         foreach (var corner in boxCorners)
         {
@@ -109,17 +108,17 @@ public class GridBoxDetection : MonoBehaviour
         }
 
         if (IsPointInPolygon(new Vector3(cellCorner.x, 0, cellCorner.z), boxCorners) ||
-            IsPointInPolygon(new Vector3(cellCenter.x, 0, cellCorner.z), boxCorners) ||
-            IsPointInPolygon(new Vector3(cellCorner.x, 0, cellCenter.z), boxCorners) ||
-            IsPointInPolygon(new Vector3(cellCenter.x, 0, cellCenter.z), boxCorners))
+            IsPointInPolygon(new Vector3(cellFarCorner.x, 0, cellCorner.z), boxCorners) ||
+            IsPointInPolygon(new Vector3(cellCorner.x, 0, cellFarCorner.z), boxCorners) ||
+            IsPointInPolygon(new Vector3(cellFarCorner.x, 0, cellFarCorner.z), boxCorners))
             return true;
 
         Vector3[] cellPoints = new Vector3[]
         {
             new Vector3(cellCorner.x, 0, cellCorner.z),
-            new Vector3(cellCenter.x, 0, cellCorner.z),
-            new Vector3(cellCenter.x, 0, cellCenter.z),
-            new Vector3(cellCorner.x, 0, cellCenter.z),
+            new Vector3(cellFarCorner.x, 0, cellCorner.z),
+            new Vector3(cellFarCorner.x, 0, cellFarCorner.z),
+            new Vector3(cellCorner.x, 0, cellFarCorner.z),
         };
 
         if (DoPolygonsIntersect(cellPoints, boxCorners))

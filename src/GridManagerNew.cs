@@ -85,35 +85,34 @@ public class GridManagerNew : MonoBehaviour
     bool IsCellOccupied(int x, int y, Vector2[] corners)
     {
         // 获取当前单元格的中心点
-        Vector2 cellMin = new Vector2(x * cellSize + cellSize / 2, y * cellSize + cellSize / 2);
+        Vector2 cellCenter = new Vector2(x * cellSize + cellSize / 2, y * cellSize + cellSize / 2);
 
         // 判断单元格与长方体的重叠情况
         // 平面坐标检查（利用X和Z坐标来判断2D平面相交）
-        int windingNumber = 0;
+        int crossings = 0;
 
         // 长方体的每一条边与单元格的中心点进行判断
         for (int i = 0; i < corners.Length; i++)
         {
-            // cellMin holds the cell's centre, not its minimum corner. A cell the rectangle only
-            // partly covers is kept only if that centre is inside.
+            // A cell the rectangle only partly covers is kept only if its centre is inside.
             Vector2 vertex1 = corners[i];
             // Modulo wraps to corner 0, so the closing edge is tested.
             Vector2 vertex2 = corners[(i + 1) % corners.Length]; // 获取下一个顶点
 
             // 使用射线算法判断点是否在多边形内
-            if ((vertex1.y > cellMin.y) != (vertex2.y > cellMin.y) && // 边缘判断
-                (cellMin.x < (vertex2.x - vertex1.x) * (cellMin.y - vertex1.y) / (vertex2.y - vertex1.y) + vertex1.x))
+            if ((vertex1.y > cellCenter.y) != (vertex2.y > cellCenter.y) && // 边缘判断
+                (cellCenter.x < (vertex2.x - vertex1.x) * (cellCenter.y - vertex1.y) / (vertex2.y - vertex1.y) + vertex1.x))
             {
-                // windingNumber counts edges that straddle the centre's z and cross to its right.
+                // crossings counts edges that straddle the centre's z and cross to its right.
                 // The z test runs first, so the division never meets equal z values. For cell
                 // (30,44), centre (30.5,44.5) lies left of the leftmost corner at 30.93, so two
                 // edges are crossed and the even count rejects it.
-                windingNumber++;
+                crossings++;
             }
         }
 
         // 如果交点数量为奇数，则该单元格与长方体重叠
-        return windingNumber % 2 == 1;
+        return crossings % 2 == 1;
     }
 
     void VisualizeOccupiedCells(List<Vector2Int> occupiedCells)

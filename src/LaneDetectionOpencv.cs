@@ -46,12 +46,12 @@ public class LaneDetectionOpencv : MonoBehaviour
             lines.Add(line);
            
         }
-            foreach (var item in lines)
+            foreach (var line in lines)
             {
-                foreach (var item2 in item)
+                foreach (var point in line)
                 {
-                    int point = item.Count;
-                    Debug.Log(point + ": Key Point: " + item2.ToString());
+                    int count = line.Count;
+                    Debug.Log(count + ": Key Point: " + point.ToString());
                 }
             }
             // Draw the key points on the original image

@@ -24,9 +24,9 @@ public class ParserjunctionData : MonoBehaviour
             ApolloParser.CrosswalkParser parser = new ApolloParser.CrosswalkParser();
             // Only the block name differs from the crosswalk load; the same parser type reads the
             // junction text.
-            var crosswalks = parser.ParseMultiple(text, "junction");
+            var junctions = parser.ParseMultiple(text, "junction");
 
-            foreach (var item in crosswalks)
+            foreach (var item in junctions)
             {
                 Debug.Log("junction ID: " + item.Id.IdValue);
                 Debug.Log("Points:");

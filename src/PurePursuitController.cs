@@ -24,10 +24,10 @@ public class PurePursuitController : MonoBehaviour {
         Vector3 pursuitVector = targetPoint - currentPosition;
 
         float localX = transform.InverseTransformPoint(targetPoint).x;
-        float curvature = Mathf.Atan2(2 * wheelbase * localX, pursuitVector.sqrMagnitude) * Mathf.Rad2Deg;
+        float steeringAngle = Mathf.Atan2(2 * wheelbase * localX, pursuitVector.sqrMagnitude) * Mathf.Rad2Deg;
 
-        curvature = Mathf.Clamp(curvature, -maxSteeringAngle, maxSteeringAngle);
-        ApplySteering(curvature);
+        steeringAngle = Mathf.Clamp(steeringAngle, -maxSteeringAngle, maxSteeringAngle);
+        ApplySteering(steeringAngle);
     }
 
     private float CalculateWheelbase()

@@ -47,10 +47,10 @@ public class VehicleLine : MonoBehaviour
         trajectoryPoints.Clear();
         for (int t = 0; t < 181 + 146; t++)
         {
-            float delayangle = 1.097561f;
-            float xxx = _R * Mathf.Cos(t * delayangle * Mathf.PI / 180);
-            float yyy = _R * Mathf.Sin(t * delayangle * Mathf.PI / 180);
-            trajectoryPoints.Add(new Vector3(xxx, 0, yyy)+ target_P.position);
+            float stepAngle = 1.097561f;
+            float x = _R * Mathf.Cos(t * stepAngle * Mathf.PI / 180);
+            float z = _R * Mathf.Sin(t * stepAngle * Mathf.PI / 180);
+            trajectoryPoints.Add(new Vector3(x, 0, z)+ target_P.position);
         }
 
         lineRenderer.positionCount = trajectoryPoints.Count;
