@@ -1,8 +1,8 @@
 /*
  * Draws an elliptical arc in local space on its LineRenderer, recomputing segments + 1 points
- * every frame from the public radii, angles, Y rotation and center. DrawA, GetANGLE and get_y
- * instead sweep an arc symmetric about 90 degrees. Its width comes from GetANGLE, which also moves
- * the two target Transforms.
+ * every frame from the public radii, angles, Y rotation and center. DrawSymmetricArc, GetAngle
+ * and GetY instead sweep an arc symmetric about 90 degrees. Its width comes from GetAngle, which
+ * also moves the two target Transforms.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -22,7 +22,7 @@ public class ArcRenderer : MonoBehaviour
 
     [Header("测试绘制已知角度内的椭圆弧形")]
     public float angle;
-    List<Vector2> pointss = new List<Vector2>();
+    List<Vector2> points = new List<Vector2>();
     public Transform targetObjA;
     public Transform targetObjB;
 
@@ -65,35 +65,35 @@ public class ArcRenderer : MonoBehaviour
     }
 
 
-    void DrawA(float angle, float x, float y)
+    void DrawSymmetricArc(float angle, float x, float y)
     {
-        float angleIncrement = GetANGLE(x, y) * 2 / segments;
+        float angleIncrement = GetAngle(x, y) * 2 / segments;
         for (int j = 0; j < segments + 1; j++)
         {
-            float unit_angle = GetANGLE(x, y);
-            float _angle = 90 - unit_angle;
-            float x4 = Mathf.Cos((_angle + angleIncrement * j) * Mathf.Deg2Rad) * x;
-            float z4 = Mathf.Sin((_angle + angleIncrement * j) * Mathf.Deg2Rad) * y;
-            Vector3 position4 = new Vector3(x4, 0, z4);
-            lineRenderer.SetPosition(j, position4);
+            float halfAngle = GetAngle(x, y);
+            float fromAngle = 90 - halfAngle;
+            float arcX = Mathf.Cos((fromAngle + angleIncrement * j) * Mathf.Deg2Rad) * x;
+            float arcZ = Mathf.Sin((fromAngle + angleIncrement * j) * Mathf.Deg2Rad) * y;
+            Vector3 position = new Vector3(arcX, 0, arcZ);
+            lineRenderer.SetPosition(j, position);
         }
     }
 
-    float get_y(float long_dis, float short_dis)
+    float GetY(float long_dis, float short_dis)
     {
         float y = short_dis * Mathf.Sqrt(1 - (1 / (long_dis * long_dis)));
 
         return y;
     }
 
-    float GetANGLE(float long_dis, float short_dis)
+    float GetAngle(float long_dis, float short_dis)
     {
-        targetObjA.position = new Vector3(-1, 0, get_y(long_dis, short_dis));
-        targetObjB.position = new Vector3(1, 0, get_y(long_dis, short_dis));
+        targetObjA.position = new Vector3(-1, 0, GetY(long_dis, short_dis));
+        targetObjB.position = new Vector3(1, 0, GetY(long_dis, short_dis));
         float d1 = Vector3.Distance(targetObjA.position, new Vector3(0, 0, 0));
 
-        // With long_dis 2 and short_dis 1, get_y is 0.866 and d1 is 1.323, so the result is about
-        // 49.1 degrees; a long_dis below 1 makes get_y NaN.
+        // With long_dis 2 and short_dis 1, GetY is 0.866 and d1 is 1.323, so the result is about
+        // 49.1 degrees; a long_dis below 1 makes GetY NaN.
         return Mathf.Asin(1 / d1) * Mathf.Rad2Deg;
     }
 }

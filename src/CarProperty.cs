@@ -18,8 +18,8 @@ public class CarProperty : MonoBehaviour
         //需要将物体的大小纳入计量范围内。
         //相当于先计算出相对于父物体的尺寸
         Vector3 size = boxCollider.size;
-        Vector3 l_sc = transform.lossyScale;
-        Vector3 modelSize = new Vector3(size.x * l_sc.x, size.y * l_sc.y, size.z * l_sc.z);
+        Vector3 lossyScale = transform.lossyScale;
+        Vector3 modelSize = new Vector3(size.x * lossyScale.x, size.y * lossyScale.y, size.z * lossyScale.z);
         Matrix4x4 matrix4X4 = Matrix4x4.Rotate(transform.rotation);//得到旋转矩阵
         Vector3 v1 = matrix4X4.MultiplyVector(new Vector3(modelSize.x, 0, 0));//相对x轴的向量
         Vector3 v2 = matrix4X4.MultiplyVector(new Vector3(0, modelSize.y, 0));//相对y轴的向量

@@ -18,14 +18,14 @@ public class CircleDetectionWithColorRT : MonoBehaviour
 
     private void Start()
     {
-        InvokeRepeating("Startdd", 1, 0);
+        InvokeRepeating("DetectCircles", 1, 0);
     }
 
     private void Update()
     {
-        Startdd();
+        DetectCircles();
     }
-    private void Startdd()
+    private void DetectCircles()
     {
         if (sourceRenderTexture == null)
         {

@@ -87,17 +87,17 @@ public class ContourDetectionPoly : MonoBehaviour
         radarData.Lans.Clear();
         for (int i = 0; i < allLines.Count; i++)
         {
-            var list = new Lane();
-            list.Type = 0;
+            var lane = new Lane();
+            lane.Type = 0;
             for (int j = 0; j < allLines[i].Length; j++)
             {
-                var pp = new Simulation.Data.PointV2();
-                pp.X = (float)allLines[i][j].x;
-                pp.Y = -1 * (float)allLines[i][j].y;
-                list.Points.Add(pp);
+                var point = new Simulation.Data.PointV2();
+                point.X = (float)allLines[i][j].x;
+                point.Y = -1 * (float)allLines[i][j].y;
+                lane.Points.Add(point);
             }
-             if(list!=null) 
-                radarData.Lans.Add(list);
+             if(lane!=null) 
+                radarData.Lans.Add(lane);
         }
         radarData.Speed = prometeoCar.Speed;
         

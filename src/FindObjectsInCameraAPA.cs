@@ -51,10 +51,10 @@ public class FindObjectsInCameraAPA : MonoBehaviour
                         for (int i = 0; i < _park.parkBound.Count; i++)
                         {
                             var point = new Simulation.Data.PointV3();
-                            Vector2 joinTemp = PointToVehicleCoordinate(_park.parkBound[i].position, this.car.transform.position);
-                            point.X = joinTemp.x;
+                            Vector2 vehiclePoint = PointToVehicleCoordinate(_park.parkBound[i].position, this.car.transform.position);
+                            point.X = vehiclePoint.x;
                             point.Y = 0;
-                            point.Z = joinTemp.y;
+                            point.Z = vehiclePoint.y;
                             m_park.BoundingBoxs.Add(point);
                         }
                         _managerData.apaData.ApaParks.Add(m_park);

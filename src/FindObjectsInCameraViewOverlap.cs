@@ -72,10 +72,10 @@ public class FindObjectsInCameraViewOverlap : MonoBehaviour
                         var m_trackBox = _car.ShowData();
                         var point = new Simulation.Data.PointV3();
                         m_trackBox.Heading = obj.transform.eulerAngles.y - this.car.transform.eulerAngles.y;
-                        Vector2 joinTemp = PointToVehicleCoordinate(obj.transform.position, this.car.transform.position);
-                        point.X = joinTemp.x;
+                        Vector2 vehiclePoint = PointToVehicleCoordinate(obj.transform.position, this.car.transform.position);
+                        point.X = vehiclePoint.x;
                         point.Y = 0;
-                        point.Z = joinTemp.y;
+                        point.Z = vehiclePoint.y;
                         m_trackBox.CenterPos = point;
                         _managerData.frameData.TrackBoxs.Add(m_trackBox);
                     }
@@ -94,12 +94,12 @@ public class FindObjectsInCameraViewOverlap : MonoBehaviour
 
                         if (m_lane.Type == 1 || m_lane.Type == 2)
                         {
-                            Vector2 joinPointA = PointToVehicleCoordinate(script.PointA.position, this.car.transform.position);
-                            point_A.X = joinPointA.x;
-                            point_A.Y = joinPointA.y;
-                            Vector2 joinPointB = PointToVehicleCoordinate(script.PointB.position, this.car.transform.position);
-                            point_B.X = joinPointB.x;
-                            point_B.Y = joinPointB.y;
+                            Vector2 vehiclePointA = PointToVehicleCoordinate(script.PointA.position, this.car.transform.position);
+                            point_A.X = vehiclePointA.x;
+                            point_A.Y = vehiclePointA.y;
+                            Vector2 vehiclePointB = PointToVehicleCoordinate(script.PointB.position, this.car.transform.position);
+                            point_B.X = vehiclePointB.x;
+                            point_B.Y = vehiclePointB.y;
                             m_lane.Points.Add(point_A);
                             m_lane.Points.Add(point_B);
                         }
@@ -144,9 +144,9 @@ public class FindObjectsInCameraViewOverlap : MonoBehaviour
                     {
                         m_lane.Type = script.type;
                         var point = new Simulation.Data.PointV2();
-                        Vector2 joinTemp = PointToVehicleCoordinate(script.PointA.position, this.car.transform.position);
-                        point.X = joinTemp.x;
-                        point.Y = joinTemp.y;
+                        Vector2 vehiclePoint = PointToVehicleCoordinate(script.PointA.position, this.car.transform.position);
+                        point.X = vehiclePoint.x;
+                        point.Y = vehiclePoint.y;
                         m_lane.Points.Add(point);
                     }
                     if (m_lane.Points.Count > 0)
@@ -173,9 +173,9 @@ public class FindObjectsInCameraViewOverlap : MonoBehaviour
                     {
                         m_lane.Type = script.type;
                         var point = new Simulation.Data.PointV2();
-                        Vector2 joinTemp = PointToVehicleCoordinate(script.PointA.position, this.car.transform.position);
-                        point.X = joinTemp.x;
-                        point.Y = joinTemp.y;
+                        Vector2 vehiclePoint = PointToVehicleCoordinate(script.PointA.position, this.car.transform.position);
+                        point.X = vehiclePoint.x;
+                        point.Y = vehiclePoint.y;
                         m_lane.Points.Add(point);
                     }
                     if (m_lane.Points.Count > 0)
@@ -197,10 +197,10 @@ public class FindObjectsInCameraViewOverlap : MonoBehaviour
                         obj.TryGetComponent<LightProperty>(out _lamppost);
                         var m_trafficLight = new Simulation.Data.TrafficLight();
                         m_trafficLight.Status = (int)_lamppost.status;
-                        Vector2 joinTemp = PointToVehicleCoordinate(obj.transform.position, this.car.transform.position);
-                        m_trafficLight.X = joinTemp.x;
+                        Vector2 vehiclePoint = PointToVehicleCoordinate(obj.transform.position, this.car.transform.position);
+                        m_trafficLight.X = vehiclePoint.x;
                         m_trafficLight.Y = 0;
-                        m_trafficLight.Z = joinTemp.y;
+                        m_trafficLight.Z = vehiclePoint.y;
                         _managerData.trafficLightInfo.LightInfo.Add(m_trafficLight);
                     }
                 }

@@ -7,18 +7,18 @@ using UnityEngine.Networking;
 
 public class LoadConfig : MonoBehaviour
 {
-    private IManagerData _imangerData;
+    private IManagerData _managerData;
     public GameObject zmq;
     public GameObject udp;
     // Start is called before the first frame update
     void Start()
     {
-        _imangerData = DependencyInJector.Resolve<IManagerData>();
+        _managerData = DependencyInJector.Resolve<IManagerData>();
         StartCoroutine(LoadIP(SwitchNetWork));
     }
     private void SwitchNetWork()
     {
-        switch (_imangerData.networkMode)
+        switch (_managerData.networkMode)
         {
             case 0:
                 zmq.SetActive(true);
@@ -34,20 +34,20 @@ public class LoadConfig : MonoBehaviour
                 break;
         }
     }
-    IEnumerator LoadIP(Action A)
+    IEnumerator LoadIP(Action onLoaded)
     {
         // 设置请求URL
         string url = Application.streamingAssetsPath + "/" + "network";
         string result = "";
         // 发起web请求
-        UnityWebRequest WWWrequest = UnityWebRequest.Get(url);
-        yield return WWWrequest.SendWebRequest();
+        UnityWebRequest request = UnityWebRequest.Get(url);
+        yield return request.SendWebRequest();
 
         // 加载完成
-        if (WWWrequest.result == UnityWebRequest.Result.Success)
+        if (request.result == UnityWebRequest.Result.Success)
         {
             // 获取文本内容
-            result = "{" + WWWrequest.downloadHandler.text + "}";
+            result = "{" + request.downloadHandler.text + "}";
         }
         else
         {
@@ -56,10 +56,10 @@ public class LoadConfig : MonoBehaviour
         if (!string.IsNullOrEmpty(result))
         {
             JObject jsonObject = JObject.Parse(result);
-            _imangerData.networkMode = (int)jsonObject["network"];
+            _managerData.networkMode = (int)jsonObject["network"];
         }
-        WWWrequest.Dispose();
-        A?.Invoke();
+        request.Dispose();
+        onLoaded?.Invoke();
         yield return 0;
     }
 }

@@ -336,22 +336,22 @@ public class SingletonManager : MonoBehaviourSingleton<SingletonManager>
             Debug.Log(key + " 方法不存在，重新注册");
         }
     }
-    public void InvokeMethod(string key, byte[] parmeter, Action<bool> action)
+    public void InvokeMethod(string key, byte[] parameter, Action<bool> action)
     {
         if (AllcallBackfunction_byte_Action.ContainsKey(key))
         {
-            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_byte_Action[key](parmeter, action);
+            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_byte_Action[key](parameter, action);
         }
         else
         {
             Debug.Log(key + " 方法不存在，重新注册");
         }
     }
-    public void InvokeMethod(string key, string parmeter, Action<bool> action)
+    public void InvokeMethod(string key, string parameter, Action<bool> action)
     {
         if (AllcallBackfunction_text_Action.ContainsKey(key))
         {
-            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_text_Action[key](parmeter, action);
+            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_text_Action[key](parameter, action);
         }
         else
         {

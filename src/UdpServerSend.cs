@@ -117,33 +117,33 @@ public class UdpServerSend : MonoBehaviour
                         };
                         SocketSend(eventData);
 
-                        var eventData_3 = new Simulation.Data.EventData()
+                        var roadBoundEventData = new Simulation.Data.EventData()
                         {
                             Type = "FreeSpaceRoadBound",
                             Payload = Google.Protobuf.ByteString.CopyFrom(_managerData.roadbounddata)
 
                         };
-                        SocketSend(eventData_3);
+                        SocketSend(roadBoundEventData);
                     }
                   
                     lock (_managerData._locktrafficLightInfo)
                     {
-                        var eventData_2 = new Simulation.Data.EventData()
+                        var trafficLightEventData = new Simulation.Data.EventData()
                         {
                             Type = "TrafficLightInfo",
                             Payload = _managerData.trafficLightInfo.ToByteString()
                         };
-                        SocketSend(eventData_2);
+                        SocketSend(trafficLightEventData);
                     }
 
                     lock (_managerData._lockObjectAPA)
                     {
-                        var eventData_3_2 = new Simulation.Data.EventData()
+                        var apaEventData = new Simulation.Data.EventData()
                         {
                             Type = "APAData",
                             Payload = _managerData.apaData.ToByteString()
                         };
-                        SocketSend(eventData_3_2);
+                        SocketSend(apaEventData);
                     }
                 }
             }
