@@ -58,7 +58,7 @@ public class AnimationDataExporter : MonoBehaviour
         uint[] args = new uint[5];
         // Indirect draw arguments are the index count of submesh 0 and the instance count, then
         // start index, base vertex and start instance, all zero.
-        args[0] = (uint)mesh.GetIndexCount(0);
+        args[0] = mesh.GetIndexCount(0);
         args[1] = (uint)instanceCount;
         args[2] = 0;
         args[3] = 0;

@@ -81,9 +81,7 @@ public class ArcRenderer : MonoBehaviour
 
     float GetY(float long_dis, float short_dis)
     {
-        float y = short_dis * Mathf.Sqrt(1 - (1 / (long_dis * long_dis)));
-
-        return y;
+        return short_dis * Mathf.Sqrt(1 - (1 / (long_dis * long_dis)));
     }
 
     float GetAngle(float long_dis, float short_dis)

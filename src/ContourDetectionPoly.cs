@@ -24,9 +24,6 @@ public class ContourDetectionPoly : MonoBehaviour
     public FrameData radarData = new FrameData();
     private void Start()
     {
-        Vector2 _carPos = new Vector2(0, 0);
-        float _t = Time.deltaTime;
-
         texture2D = new Texture2D(sourceRenderTexture.width, sourceRenderTexture.height, TextureFormat.ARGB32, false);
         StartCoroutine("UpdateDetection");
     }

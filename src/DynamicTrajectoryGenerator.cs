@@ -74,7 +74,6 @@ public class DynamicTrajectoryGenerator : MonoBehaviour
                 break;
             }
 
-            float t = (distance - possibleDistance) / targetSpeed;
             Vector3 newPosition = Vector3.Lerp(start, end, possibleDistance / distance);
             profile.Add(newPosition);
             currentSpeed = targetSpeed;

@@ -45,8 +45,7 @@ public class FindObjectsInCameraAPA : MonoBehaviour
                         ParkProperty _park;
                         park.TryGetComponent<ParkProperty>(out _park);
                         var m_park = new Simulation.Data.ParkInfo();
-                        int value = (int)_park.parkType;
-                        m_park.ParkType = (Simulation.Data.ParkInfo.Types.TypePark)value;
+                        m_park.ParkType = (Simulation.Data.ParkInfo.Types.TypePark)_park.parkType;
                         m_park.Status = _park.occupyStatus;
                         for (int i = 0; i < _park.parkBound.Count; i++)
                         {

@@ -29,7 +29,7 @@ public class GridBoxDetection : MonoBehaviour
             Debug.Log($"Occupied cell: {cell}");
 
             // The marker goes at the cell's lower x and z corner, the index scaled by cellSize.
-            GameObject gridObj = Instantiate(gridOBJ, new Vector3(cell.x * cellSize, 0, cell.y * cellSize), Quaternion.Euler(90, 0, 0));
+            Instantiate(gridOBJ, new Vector3(cell.x * cellSize, 0, cell.y * cellSize), Quaternion.Euler(90, 0, 0));
         }
     }
 

@@ -87,7 +87,7 @@ public class GridManager : MonoBehaviour
             // Cell x covers x·cellSize up to (x+1)·cellSize, so adding half a cell puts the marker
             // at its centre.
             Vector3 position = new Vector3(cell.x * cellSize + cellSize / 2, 0, cell.y * cellSize + cellSize / 2);
-            GameObject cellObject = Instantiate(cellPrefab, position, Quaternion.identity);
+            Instantiate(cellPrefab, position, Quaternion.identity);
         }
     }
 }

@@ -121,7 +121,7 @@ public class GridManagerNew : MonoBehaviour
         {
             // The marker goes at the same centre the test used.
             Vector3 position = new Vector3(cell.x * cellSize + cellSize / 2, 0, cell.y * cellSize + cellSize / 2);
-            GameObject cellObject = Instantiate(cellPrefab, position, Quaternion.identity);
+            Instantiate(cellPrefab, position, Quaternion.identity);
         }
     }
 }

@@ -141,7 +141,7 @@ public class InstancedIndirectExample : MonoBehaviour
                         {
                             try
                             {
-                                positions[i] = new Vector4(temppointData[i].x, temppointData[i].y, temppointData[i].z, (float)0.1);
+                                positions[i] = new Vector4(temppointData[i].x, temppointData[i].y, temppointData[i].z, 0.1f);
                                 switch (temppointData[i].type)
                                 {
                                     case 0://车
@@ -218,7 +218,7 @@ public class InstancedIndirectExample : MonoBehaviour
         instanceMaterial.SetBuffer("colorBuffer", colorBuffer);
 
         // Indirect args
-        numIndices = (instanceMesh != null) ? (uint)instanceMesh.GetIndexCount(0) : 0;
+        numIndices = (instanceMesh != null) ? instanceMesh.GetIndexCount(0) : 0;
         args[0] = numIndices;
         args[1] = (uint)instanceCount;
         argsBuffer.SetData(args);

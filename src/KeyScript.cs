@@ -31,8 +31,7 @@ public class KeyScript : MonoBehaviour
         // becomes its distance to wheelC.
         point.position = e * a + wheelB.position;
 
-        float dist1 = Vector3.Distance(point.position, wheelC.position);
-        r = dist1;
+        r = Vector3.Distance(point.position, wheelC.position);
 
         Debug.Log("半径：" + r);
     }
@@ -46,9 +45,9 @@ public class KeyScript : MonoBehaviour
         float ang = 0;
         for (int i = 0; i < 10; i++)
         {
-            // Dividing the steerAngle degrees by 57.29578 gives radians; a zero angle yields a
+            // Dividing the steerAngle degrees by Rad2Deg gives radians; a zero angle yields a
             // straight line along +x.
-            float angle = wheelCollider.steerAngle / 57.29578f;
+            float angle = wheelCollider.steerAngle / Mathf.Rad2Deg;
             ang += angle;
             x += r * Mathf.Cos(ang);
             z += -1 * r * Mathf.Sin(ang);

@@ -115,14 +115,12 @@ public class PathSmoothingThree : MonoBehaviour
         Vector3 p2 = points[i + 1];
         Vector3 p3 = i == points.Count - 2 ? points[i + 1] : points[i + 2];
 
-        Vector3 point = 0.5f * (
+        return 0.5f * (
             (-p0 + 3f * p1 - 3f * p2 + p3) * t * t * t +
             (2f * p0 - 5f * p1 + 4f * p2 - p3) * t * t +
             (-p0 + p2) * t +
             2f * p1
         );
-
-        return point;
     }
 
     void DrawPath(List<Vector3> path)

@@ -29,10 +29,7 @@ public class PolynomialCurve3D : MonoBehaviour
     }
     private double[] PolynomialFit(double[] tValues, double[] values, int degree)
     {
-        double[] coefficients = MathNet.Numerics.Fit.Polynomial(tValues, values, degree);
-
-
-        return coefficients;
+        return MathNet.Numerics.Fit.Polynomial(tValues, values, degree);
     }
 
     private double[] GenerateTValues(int count)

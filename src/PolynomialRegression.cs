@@ -34,9 +34,7 @@ public class PolynomialRegression : MonoBehaviour
         double[] xValues = points.Select(p => (double)p.x).ToArray();
         double[] yValues = points.Select(p => (double)p.y).ToArray();
 
-        double[] coefficients = MathNet.Numerics.Fit.Polynomial(xValues, yValues, degree);
-
-        return coefficients;
+        return MathNet.Numerics.Fit.Polynomial(xValues, yValues, degree);
     }
 
     private double EvaluatePolynomial(double[] coefficients, double x)

@@ -63,7 +63,6 @@ public class PurePersuit : MonoBehaviour
         float dotProduct = Vector3.Dot(vectorBA, vectorCB);
         float magnitudeBA = vectorBA.magnitude;
         float magnitudeCB = vectorCB.magnitude;
-        float angle = Mathf.Acos(dotProduct / (magnitudeBA * magnitudeCB)) * Mathf.Rad2Deg;
-        return angle;
+        return Mathf.Acos(dotProduct / (magnitudeBA * magnitudeCB)) * Mathf.Rad2Deg;
     }
 }

@@ -44,7 +44,7 @@ public class UdpServerSend : MonoBehaviour
         //服务端需要绑定ip地址和端口号
         socket_Send.Bind(ipEnd);
         IPEndPoint sender = new IPEndPoint(IPAddress.Any, 0);
-        clientEnd = (EndPoint)sender;
+        clientEnd = sender;
 
         //开启一个线程连接，必须的，否则主线程卡死
         print("Listening to client receiving data thread + socket connection ...");
