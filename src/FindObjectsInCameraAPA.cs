@@ -42,21 +42,21 @@ public class FindObjectsInCameraAPA : MonoBehaviour
                 {
                     if (park != null && IsObjectInView(park))
                     {
-                        ParkProperty _park;
-                        park.TryGetComponent<ParkProperty>(out _park);
-                        var m_park = new Simulation.Data.ParkInfo();
-                        m_park.ParkType = (Simulation.Data.ParkInfo.Types.TypePark)_park.parkType;
-                        m_park.Status = _park.occupyStatus;
-                        for (int i = 0; i < _park.parkBound.Count; i++)
+                        ParkProperty parkProperty;
+                        park.TryGetComponent<ParkProperty>(out parkProperty);
+                        var parkInfo = new Simulation.Data.ParkInfo();
+                        parkInfo.ParkType = (Simulation.Data.ParkInfo.Types.TypePark)parkProperty.parkType;
+                        parkInfo.Status = parkProperty.occupyStatus;
+                        for (int i = 0; i < parkProperty.parkBound.Count; i++)
                         {
                             var point = new Simulation.Data.PointV3();
-                            Vector2 vehiclePoint = PointToVehicleCoordinate(_park.parkBound[i].position, this.car.transform.position);
+                            Vector2 vehiclePoint = PointToVehicleCoordinate(parkProperty.parkBound[i].position, this.car.transform.position);
                             point.X = vehiclePoint.x;
                             point.Y = 0;
                             point.Z = vehiclePoint.y;
-                            m_park.BoundingBoxs.Add(point);
+                            parkInfo.BoundingBoxs.Add(point);
                         }
-                        _managerData.apaData.ApaParks.Add(m_park);
+                        _managerData.apaData.ApaParks.Add(parkInfo);
                     }
                 }
             }

@@ -67,17 +67,17 @@ public class FindObjectsInCameraViewOverlap : MonoBehaviour
                 {
                     if (obj != null && IsObjectInView(obj) && ShouldAddOBJ(this.car, obj.transform))
                     {
-                        CarProperty _car;
-                        obj.TryGetComponent<CarProperty>(out _car);
-                        var m_trackBox = _car.ShowData();
+                        CarProperty carProperty;
+                        obj.TryGetComponent<CarProperty>(out carProperty);
+                        var trackBox = carProperty.ShowData();
                         var point = new Simulation.Data.PointV3();
-                        m_trackBox.Heading = obj.transform.eulerAngles.y - this.car.transform.eulerAngles.y;
+                        trackBox.Heading = obj.transform.eulerAngles.y - this.car.transform.eulerAngles.y;
                         Vector2 vehiclePoint = PointToVehicleCoordinate(obj.transform.position, this.car.transform.position);
                         point.X = vehiclePoint.x;
                         point.Y = 0;
                         point.Z = vehiclePoint.y;
-                        m_trackBox.CenterPos = point;
-                        _managerData.frameData.TrackBoxs.Add(m_trackBox);
+                        trackBox.CenterPos = point;
+                        _managerData.frameData.TrackBoxs.Add(trackBox);
                     }
                 }
                 _managerData.frameData.Lans.Clear();
@@ -85,27 +85,27 @@ public class FindObjectsInCameraViewOverlap : MonoBehaviour
                 {
                     if (IsObjectInView(objCrossingLine))
                     {
-                        var m_lane = new Simulation.Data.Lane();
+                        var lane = new Simulation.Data.Lane();
 
                         var script = objCrossingLine.GetComponent<LanePointProperty>();
-                        m_lane.Type = script.type;
-                        var point_A = new Simulation.Data.PointV2();
-                        var point_B = new Simulation.Data.PointV2();
+                        lane.Type = script.type;
+                        var pointA = new Simulation.Data.PointV2();
+                        var pointB = new Simulation.Data.PointV2();
 
-                        if (m_lane.Type == 1 || m_lane.Type == 2)
+                        if (lane.Type == 1 || lane.Type == 2)
                         {
                             Vector2 vehiclePointA = PointToVehicleCoordinate(script.PointA.position, this.car.transform.position);
-                            point_A.X = vehiclePointA.x;
-                            point_A.Y = vehiclePointA.y;
+                            pointA.X = vehiclePointA.x;
+                            pointA.Y = vehiclePointA.y;
                             Vector2 vehiclePointB = PointToVehicleCoordinate(script.PointB.position, this.car.transform.position);
-                            point_B.X = vehiclePointB.x;
-                            point_B.Y = vehiclePointB.y;
-                            m_lane.Points.Add(point_A);
-                            m_lane.Points.Add(point_B);
+                            pointB.X = vehiclePointB.x;
+                            pointB.Y = vehiclePointB.y;
+                            lane.Points.Add(pointA);
+                            lane.Points.Add(pointB);
                         }
-                        if(m_lane !=null && ShouldAddOBJ(this.car, objCrossingLine.transform))
+                        if(lane !=null && ShouldAddOBJ(this.car, objCrossingLine.transform))
                         {
-                            _managerData.frameData.Lans.Add(m_lane);
+                            _managerData.frameData.Lans.Add(lane);
                         }
                         
                         
@@ -113,7 +113,7 @@ public class FindObjectsInCameraViewOverlap : MonoBehaviour
                 }
                 for (int i = 0; i < allBoundLines.Count; i++)
                 {
-                    var m_lane = new Simulation.Data.Lane();
+                    var lane = new Simulation.Data.Lane();
                     var bounds = new List<LanePointProperty>();
                     foreach (GameObject boundLine in allBoundLines[i])
                     {
@@ -142,21 +142,21 @@ public class FindObjectsInCameraViewOverlap : MonoBehaviour
                     // 增加点到车道线中
                     foreach (var script in bounds)
                     {
-                        m_lane.Type = script.type;
+                        lane.Type = script.type;
                         var point = new Simulation.Data.PointV2();
                         Vector2 vehiclePoint = PointToVehicleCoordinate(script.PointA.position, this.car.transform.position);
                         point.X = vehiclePoint.x;
                         point.Y = vehiclePoint.y;
-                        m_lane.Points.Add(point);
+                        lane.Points.Add(point);
                     }
-                    if (m_lane.Points.Count > 0)
+                    if (lane.Points.Count > 0)
                     {
-                        _managerData.frameData.Lans.Add(m_lane);
+                        _managerData.frameData.Lans.Add(lane);
                     }
                 }
                 for (int i = 0; i < allRoadCenterLines.Count; i++)
                 {
-                    var m_lane = new Simulation.Data.Lane();
+                    var lane = new Simulation.Data.Lane();
                     var bounds = new List<LanePointProperty>();
                     foreach (GameObject boundLine in allRoadCenterLines[i])
                     {
@@ -171,16 +171,16 @@ public class FindObjectsInCameraViewOverlap : MonoBehaviour
                     // 增加点到车道线中
                     foreach (var script in bounds)
                     {
-                        m_lane.Type = script.type;
+                        lane.Type = script.type;
                         var point = new Simulation.Data.PointV2();
                         Vector2 vehiclePoint = PointToVehicleCoordinate(script.PointA.position, this.car.transform.position);
                         point.X = vehiclePoint.x;
                         point.Y = vehiclePoint.y;
-                        m_lane.Points.Add(point);
+                        lane.Points.Add(point);
                     }
-                    if (m_lane.Points.Count > 0)
+                    if (lane.Points.Count > 0)
                     {
-                        _managerData.frameData.Lans.Add(m_lane);
+                        _managerData.frameData.Lans.Add(lane);
                     }
                 }
             }
@@ -193,15 +193,15 @@ public class FindObjectsInCameraViewOverlap : MonoBehaviour
                 {
                     if (obj != null && IsObjectInView(obj) && ShouldAddOBJ(this.car, obj.transform))
                     {
-                        LightProperty _lamppost;
-                        obj.TryGetComponent<LightProperty>(out _lamppost);
-                        var m_trafficLight = new Simulation.Data.TrafficLight();
-                        m_trafficLight.Status = (int)_lamppost.status;
+                        LightProperty lightProperty;
+                        obj.TryGetComponent<LightProperty>(out lightProperty);
+                        var trafficLight = new Simulation.Data.TrafficLight();
+                        trafficLight.Status = (int)lightProperty.status;
                         Vector2 vehiclePoint = PointToVehicleCoordinate(obj.transform.position, this.car.transform.position);
-                        m_trafficLight.X = vehiclePoint.x;
-                        m_trafficLight.Y = 0;
-                        m_trafficLight.Z = vehiclePoint.y;
-                        _managerData.trafficLightInfo.LightInfo.Add(m_trafficLight);
+                        trafficLight.X = vehiclePoint.x;
+                        trafficLight.Y = 0;
+                        trafficLight.Z = vehiclePoint.y;
+                        _managerData.trafficLightInfo.LightInfo.Add(trafficLight);
                     }
                 }
             }

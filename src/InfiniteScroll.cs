@@ -81,14 +81,14 @@ public class InfiniteScroll : MonoBehaviour,IScrollHandler,IBeginDragHandler,IDr
 	{
         for (int i = 0; i < count; i++)
         {
-            GameObject newTransform = Object.Instantiate(itemPrefab, content);//创建一个新的GameObject克隆
-            newTransform.name =  i.ToString();
+            GameObject newItem = Object.Instantiate(itemPrefab, content);//创建一个新的GameObject克隆
+            newItem.name =  i.ToString();
 
-            newTransform.GetComponentInChildren<Text>().text =  i.ToString();
+            newItem.GetComponentInChildren<Text>().text =  i.ToString();
 
-            newTransform.transform.localScale = Vector3.one;//把克隆体的比例设置为1
+            newItem.transform.localScale = Vector3.one;//把克隆体的比例设置为1
             // Items stack downward by itemHight, so item 3 sits at y = -3 × itemHight.
-            newTransform.transform.localPosition = new Vector3(0,-1 * i * itemHight,0);
+            newItem.transform.localPosition = new Vector3(0,-1 * i * itemHight,0);
         }
     }
 
@@ -114,10 +114,10 @@ public class InfiniteScroll : MonoBehaviour,IScrollHandler,IBeginDragHandler,IDr
 			// The last child holds the highest number, so the first child takes that number plus
 			// one and moves to the end, which keeps the children in ascending order.
 			int.TryParse(content.transform.GetChild(count-1).name,out int index);
-			var data1 = content.transform.GetChild(0);
-			data1.name = (index + 1).ToString();
-			data1.GetComponentInChildren<Text>().text = (index+1).ToString();
-			data1.SetAsLastSibling();
+			var firstItem = content.transform.GetChild(0);
+			firstItem.name = (index + 1).ToString();
+			firstItem.GetComponentInChildren<Text>().text = (index+1).ToString();
+			firstItem.SetAsLastSibling();
 			#endregion
 
 			// The drag offset is reset against the snapped position, so a drag in progress
@@ -138,10 +138,10 @@ public class InfiniteScroll : MonoBehaviour,IScrollHandler,IBeginDragHandler,IDr
 			// moved child's name -1 and its label 1.
 			int index_flag = (index <= 0 ? -1 : 1);
 			// 滚动偏移之后的数据信息显示
-			var data = content.transform.GetChild(count - 1);
-			data.name = (index - 1).ToString();
-			data.GetComponentInChildren<Text>().text = ((index_flag)*(index-1)).ToString();
-			data.SetAsFirstSibling();
+			var lastItem = content.transform.GetChild(count - 1);
+			lastItem.name = (index - 1).ToString();
+			lastItem.GetComponentInChildren<Text>().text = ((index_flag)*(index-1)).ToString();
+			lastItem.SetAsFirstSibling();
 			#endregion
 
 			offset_y = Input.mousePosition.y - content_y;
