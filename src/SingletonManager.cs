@@ -30,177 +30,177 @@ public class SingletonManager : MonoBehaviourSingleton<SingletonManager>
     private Dictionary<string, callBack_two<int, Action>> AllcallBackfunction_int_Action = new Dictionary<string, callBack_two<int, Action>>();
     private Dictionary<string, callback_T<int>> AllcallBackfunction_callback_T = new Dictionary<string, callback_T<int>>();
     private Dictionary<string, System.Func<int, int>> AllcallBackfunction_callback_int = new Dictionary<string, System.Func<int, int>>();
-    public void AttachMethod(callBack A)
+    public void AttachMethod(callBack handler)
     {
-        if (!AllcallBackfunction.ContainsKey(A.Method.Name))
+        if (!AllcallBackfunction.ContainsKey(handler.Method.Name))
         {
-            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction.Add(A.Method.Name, A);
+            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction.Add(handler.Method.Name, handler);
         }
         else
         {
-            Debug.Log(A.Method.Name + " 方法存在，重命名");
+            Debug.Log(handler.Method.Name + " 方法存在，重命名");
         }
     }
-    public void AttachMethod(callBack_one<Action> A)
+    public void AttachMethod(callBack_one<Action> handler)
     {
-        if (!ALLcallBackfunction_Action.ContainsKey(A.Method.Name))
+        if (!ALLcallBackfunction_Action.ContainsKey(handler.Method.Name))
         {
-            MonoBehaviourSingleton<SingletonManager>.Instance.ALLcallBackfunction_Action.Add(A.Method.Name, A);
+            MonoBehaviourSingleton<SingletonManager>.Instance.ALLcallBackfunction_Action.Add(handler.Method.Name, handler);
         }
         else
         {
-            Debug.Log(A.Method.Name + "方法存在，重命名");
+            Debug.Log(handler.Method.Name + "方法存在，重命名");
         }
     }
-    public void AttachMethod(callBack_one<object> A)
+    public void AttachMethod(callBack_one<object> handler)
     {
-        if (!AllcallBackfunction_object.ContainsKey(A.Method.Name))
+        if (!AllcallBackfunction_object.ContainsKey(handler.Method.Name))
         {
-            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_object.Add(A.Method.Name, A);
+            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_object.Add(handler.Method.Name, handler);
         }
         else
         {
-            Debug.Log(A.Method.Name + " 方法存在，重命名");
+            Debug.Log(handler.Method.Name + " 方法存在，重命名");
         }
     }
-    public void AttachMethod(callBack_one<int> A)
+    public void AttachMethod(callBack_one<int> handler)
     {
-        if (!AllcallBackfunction_int.ContainsKey(A.Method.Name))
+        if (!AllcallBackfunction_int.ContainsKey(handler.Method.Name))
         {
-            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_int.Add(A.Method.Name, A);
+            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_int.Add(handler.Method.Name, handler);
         }
         else
         {
-            Debug.Log(A.Method.Name + " 方法存在，重命名");
+            Debug.Log(handler.Method.Name + " 方法存在，重命名");
         }
     }
-    public void AttachMethod(callBack_onefloat<float> A)
+    public void AttachMethod(callBack_onefloat<float> handler)
     {
-        if (!AllcallBackfunction_float.ContainsKey(A.Method.Name))
+        if (!AllcallBackfunction_float.ContainsKey(handler.Method.Name))
         {
-            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_float.Add(A.Method.Name, A);
+            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_float.Add(handler.Method.Name, handler);
         }
         else
         {
-            Debug.Log(A.Method.Name + " 方法存在，重命名");
+            Debug.Log(handler.Method.Name + " 方法存在，重命名");
         }
     }
-    public void AttachMethod(callBack_one<string> A)
+    public void AttachMethod(callBack_one<string> handler)
     {
-        if (!AllcallBackfunction_string.ContainsKey(A.Method.Name))
+        if (!AllcallBackfunction_string.ContainsKey(handler.Method.Name))
         {
-            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_string.Add(A.Method.Name, A);
+            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_string.Add(handler.Method.Name, handler);
         }
         else
         {
-            Debug.Log(A.Method.Name + " 方法存在，重命名");
+            Debug.Log(handler.Method.Name + " 方法存在，重命名");
         }
     }
-    public void AttachMethod(callBack_one<byte[]> A)
+    public void AttachMethod(callBack_one<byte[]> handler)
     {
-        if (!AllcallBackfunction_bytes.ContainsKey(A.Method.Name))
+        if (!AllcallBackfunction_bytes.ContainsKey(handler.Method.Name))
         {
-            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_bytes.Add(A.Method.Name, A);
+            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_bytes.Add(handler.Method.Name, handler);
         }
         else
         {
-            Debug.Log(A.Method.Name + " 方法存在，重命名");
+            Debug.Log(handler.Method.Name + " 方法存在，重命名");
         }
     }
-    public void AttachMethod(callBack_one<Vector3> A)
+    public void AttachMethod(callBack_one<Vector3> handler)
     {
-        if (!AllcallBackfunction_Vector.ContainsKey(A.Method.Name))
+        if (!AllcallBackfunction_Vector.ContainsKey(handler.Method.Name))
         {
-            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_Vector.Add(A.Method.Name, A);
+            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_Vector.Add(handler.Method.Name, handler);
         }
         else
         {
-            Debug.Log(A.Method.Name + " 方法存在，重命名");
-        }
-    }
-
-    public void AttachMethod(callBack_two<string, byte[]> A)
-    {
-        if (!AllcallBackfunction_string_bytes.ContainsKey(A.Method.Name))
-        {
-            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_string_bytes.Add(A.Method.Name, A);
-        }
-        else
-        {
-            Debug.Log(A.Method.Name + " 方法存在，重命名");
+            Debug.Log(handler.Method.Name + " 方法存在，重命名");
         }
     }
 
-    public void AttachMethod(callBack_two<int, Action> A)
+    public void AttachMethod(callBack_two<string, byte[]> handler)
     {
-        if (!AllcallBackfunction_int_Action.ContainsKey(A.Method.Name))
+        if (!AllcallBackfunction_string_bytes.ContainsKey(handler.Method.Name))
         {
-            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_int_Action.Add(A.Method.Name, A);
+            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_string_bytes.Add(handler.Method.Name, handler);
         }
         else
         {
-            Debug.Log(A.Method.Name + " 方法存在，重命名");
+            Debug.Log(handler.Method.Name + " 方法存在，重命名");
+        }
+    }
+
+    public void AttachMethod(callBack_two<int, Action> handler)
+    {
+        if (!AllcallBackfunction_int_Action.ContainsKey(handler.Method.Name))
+        {
+            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_int_Action.Add(handler.Method.Name, handler);
+        }
+        else
+        {
+            Debug.Log(handler.Method.Name + " 方法存在，重命名");
         }
     }
 
 
-    public void AttachMethod(callBack_two<byte[], Action<bool>> A)
+    public void AttachMethod(callBack_two<byte[], Action<bool>> handler)
     {
-        if (!AllcallBackfunction_byte_Action.ContainsKey(A.Method.Name))
+        if (!AllcallBackfunction_byte_Action.ContainsKey(handler.Method.Name))
         {
-            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_byte_Action.Add(A.Method.Name, A);
+            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_byte_Action.Add(handler.Method.Name, handler);
         }
         else
         {
-            Debug.Log(A.Method.Name + " 方法存在，重命名");
+            Debug.Log(handler.Method.Name + " 方法存在，重命名");
         }
     }
 
-    public void AttachMethod(callBack_two<string, Action<bool>> A)
+    public void AttachMethod(callBack_two<string, Action<bool>> handler)
     {
-        if (!AllcallBackfunction_text_Action.ContainsKey(A.Method.Name))
+        if (!AllcallBackfunction_text_Action.ContainsKey(handler.Method.Name))
         {
-            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_text_Action.Add(A.Method.Name, A);
+            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_text_Action.Add(handler.Method.Name, handler);
         }
         else
         {
-            Debug.Log(A.Method.Name + " 方法存在，重命名");
+            Debug.Log(handler.Method.Name + " 方法存在，重命名");
         }
     }
 
-    public void AttachMethod(callBack_two<float, Action<bool>> A)
+    public void AttachMethod(callBack_two<float, Action<bool>> handler)
     {
-        if (!AllcallBackfunction_float_action.ContainsKey(A.Method.Name))
+        if (!AllcallBackfunction_float_action.ContainsKey(handler.Method.Name))
         {
-            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_float_action.Add(A.Method.Name, A);
+            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_float_action.Add(handler.Method.Name, handler);
         }
         else
         {
-            Debug.Log(A.Method.Name + " 方法存在，重命名");
+            Debug.Log(handler.Method.Name + " 方法存在，重命名");
         }
     }
 
-    public void AttachMethod(callBack_two<string, string> A)
+    public void AttachMethod(callBack_two<string, string> handler)
     {
-        if (!AllcallBackfunction_string_string.ContainsKey(A.Method.Name))
+        if (!AllcallBackfunction_string_string.ContainsKey(handler.Method.Name))
         {
-            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_string_string.Add(A.Method.Name, A);
+            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_string_string.Add(handler.Method.Name, handler);
         }
         else
         {
-            Debug.Log(A.Method.Name + " 方法存在，重命名");
+            Debug.Log(handler.Method.Name + " 方法存在，重命名");
         }
     }
 
-    public void AttachMethod(callback_T<int> A)
+    public void AttachMethod(callback_T<int> handler)
     {
-        if (!AllcallBackfunction_callback_T.ContainsKey(A.Method.Name))
+        if (!AllcallBackfunction_callback_T.ContainsKey(handler.Method.Name))
         {
-            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_callback_T.Add(A.Method.Name, A);
+            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_callback_T.Add(handler.Method.Name, handler);
         }
         else
         {
-            Debug.Log(A.Method.Name + " 方法存在，重命名");
+            Debug.Log(handler.Method.Name + " 方法存在，重命名");
         }
     }
     //void
@@ -358,15 +358,15 @@ public class SingletonManager : MonoBehaviourSingleton<SingletonManager>
             Debug.Log(key + " 方法不存在，重新注册");
         }
     }
-    public void AttachMethodResult(System.Func<int,int> A)
+    public void AttachMethodResult(System.Func<int,int> handler)
     {
-        if (!AllcallBackfunction_callback_int.ContainsKey(A.Method.Name))
+        if (!AllcallBackfunction_callback_int.ContainsKey(handler.Method.Name))
         {
-            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_callback_int.Add(A.Method.Name,A);
+            MonoBehaviourSingleton<SingletonManager>.Instance.AllcallBackfunction_callback_int.Add(handler.Method.Name, handler);
         }
         else
         {
-            Debug.Log(A.Method.Name + " 方法存在，重命名");
+            Debug.Log(handler.Method.Name + " 方法存在，重命名");
         }
     }
     public int InvokeMethodResult(string key,int parameter)

@@ -63,26 +63,26 @@ public class UdpServerSend : MonoBehaviour
         socket_Send.SendTo(sendData, sendData.Length, SocketFlags.None, clientEnd);
     }
 
-    void SocketSend(IMessage messagedatas)
+    void SocketSend(IMessage message)
     {
         //数据类型转换
-        sendData = messagedatas.ToByteArray();
+        sendData = message.ToByteArray();
         //发送给指定客户端
         socket_Send.SendTo(sendData, 0, sendData.Length, SocketFlags.None, clientEnd);
     }
 
-    void SocketSend(IMessage messagedatas, EndPoint endPoint)
+    void SocketSend(IMessage message, EndPoint endPoint)
     {
         //数据类型转换
-        sendData = messagedatas.ToByteArray();
+        sendData = message.ToByteArray();
         //发送给指定客户端
         socket_Send.SendTo(sendData, 0, sendData.Length, SocketFlags.None, endPoint);
     }
-    public byte[] ConvertEventDataToBytes(IMessage radarData)
+    public byte[] ConvertEventDataToBytes(IMessage message)
     {
         using (MemoryStream stream = new MemoryStream())
         {
-            radarData.WriteTo(stream);
+            message.WriteTo(stream);
             return stream.ToArray();
         }
     }

@@ -66,9 +66,9 @@ public class ZMQS
     }
 
     //启动线程
-    public void InitializeStart(Action EventA)
+    public void InitializeStart(Action workEvent)
     {
-        WorkerthreadS = new Thread(new ThreadStart(EventA));
+        WorkerthreadS = new Thread(new ThreadStart(workEvent));
         this._Run = true;
         WorkerthreadS.Start();
         UnityEngine.Debug.Log("开启ZMQ发布数据线程");
@@ -192,11 +192,11 @@ public class zmqserver : MonoBehaviour
         }
     }
 
-    public byte[] ConvertEventDataToBytes(IMessage radarData)
+    public byte[] ConvertEventDataToBytes(IMessage message)
     {
         using (MemoryStream ms = new MemoryStream())
         {
-            radarData.WriteTo(ms);
+            message.WriteTo(ms);
             return ms.ToArray();
         }
     }
