@@ -31,7 +31,7 @@ public class ContourDetectionPoly : MonoBehaviour
 
 
 
-    void StartInit()
+    void DetectContours()
     {
         inputTexture = ConvertRenderTextureToTexture2D(sourceRenderTexture);
         rawImage.texture = inputTexture;
@@ -109,7 +109,7 @@ public class ContourDetectionPoly : MonoBehaviour
             yield return new WaitForSeconds(0.015f);
             lock (_lockObjectLane)
             {
-                StartInit();
+                DetectContours();
             }
         }
     }
